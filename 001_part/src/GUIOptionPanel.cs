@@ -231,3 +231,9 @@ public class GUIOptionPanel : MonoBehaviour
     }
 
 }
+
+public enum GUIOptionPanelPage
+{
+	e_NickName,
+	e_MainOption
+}

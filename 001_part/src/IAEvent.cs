@@ -22,3 +22,24 @@ public class IAEvent
         m_object = null;
     }
 }
+
+public enum e_eventType
+{
+    eEventType_Undefined,
+    eNearCar
+}
+
+public enum e_direction
+{
+    e_directionUndefined,
+    eLeft,
+    eCenter,
+    eRight
+}
+
+public enum e_position
+{
+    e_positionUndefined,
+    eFront,
+    eback
+}

@@ -73,3 +73,21 @@ public class Player
     public int          m_index     = -1;
     public int          m_current_racetrigger = -1;
 };
+
+public enum GameState
+{
+    e_NotSet,
+    e_Menu,
+    e_LevelLoaded,
+    e_StartingGrid,
+    e_Racing,
+    e_Spectate
+}
+
+public enum PlayerType
+{
+    e_UnsetPlayerType,
+    e_LocalPlayer,
+    e_NetPlayer,
+    e_AIPlayer
+}

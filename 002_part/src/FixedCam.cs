@@ -152,3 +152,13 @@ public class FixedCam : UnityEngine.MonoBehaviour
     public virtual void  Main (){
     }
 }
+
+public enum CameraMode
+{
+    camera_follow,
+    camera_bumper,
+    camera_capot,
+    camera_side,
+    camera_spot,
+    camera_fixe
+}
