@@ -97,7 +97,6 @@ namespace UnityEngine
         internal static string s_levelToLoad;
         public static bool runInBackground { get; set; }
         public static int levelCount { get { return s_levels.Count; } }
-        public static string loadedLevelName { get; internal set; } = "";
 
         public static void LoadLevel(string name) { s_levelToLoad = name; }
         public static void LoadLevel(int index) { s_levelToLoad = s_levels[index]; }

@@ -18,7 +18,6 @@ namespace UnityEngine
         internal bool m_destroyed;
 
         public virtual string name { get { return m_name; } set { m_name = value; } }
-        public int GetInstanceID() { return m_id; }
 
         static bool IsNull(Object o) { return (object)o == null || o.m_destroyed; }
         public static implicit operator bool(Object o) { return !IsNull(o); }
@@ -61,7 +60,7 @@ namespace UnityEngine
             {
                 foreach (Transform child in go.transform.Children()) DestroyNow(child.gameObject);
                 foreach (Component c in go.m_components.ToArray()) c.m_destroyed = true;
-                go.transform.parent = null;
+                go.transform.SetParentKeepLocal(null);
                 go.m_destroyed = true;
                 GameObject.s_all.Remove(go);
                 s_kept.Remove(go);
@@ -87,6 +86,8 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>();
             GameObject copy = CloneHierarchy(source, map);
             copy.name = source.name + "(Clone)";
+            copy.transform.position = source.transform.position;
+            copy.transform.rotation = source.transform.rotation;
             foreach (var pair in map)
                 if (pair.Key is Component && !(pair.Key is Transform)) CopyFields(pair.Key, pair.Value, map);
             return map[original];
@@ -115,8 +116,8 @@ namespace UnityEngine
             return copy;
         }
 
-        // Scripts keep their public and [SerializeField] fields, as the engine saves them; the engine's own
-        // components keep all their state.
+        // Scripts keep their public fields, as the engine saves them; the engine's own components keep all
+        // their state.
         static void CopyFields(Object source, Object copy, Dictionary<Object, Object> map)
         {
             bool engine = source.GetType().Assembly == typeof(Object).Assembly;
@@ -124,8 +125,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    bool saved = f.IsPublic || f.IsDefined(typeof(SerializeField), false);
-                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !(engine || saved || t == typeof(Behaviour))) continue;
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !(engine || f.IsPublic || t == typeof(Behaviour))) continue;
                     f.SetValue(copy, Remap(f.GetValue(source), map));
                 }
             }
@@ -206,7 +206,7 @@ namespace UnityEngine
         public void SendMessage(string methodName) { SendMessage(methodName, null); }
         public void SendMessage(string methodName, object value)
         {
-            if (!Receive(methodName, value, true)) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+            if (!Receive(methodName, value)) Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
         public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null); }
@@ -214,13 +214,13 @@ namespace UnityEngine
         {
             bool received = false;
             for (Transform t = transform; t != null; t = t.parent)
-                received |= t.gameObject.Receive(methodName, value, true);
+                received |= t.gameObject.Receive(methodName, value);
             if (!received) Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
         // Calls the method of that name, private ones included, on every script of an active object;
         // a method with no parameter is called when an argument is given.
-        internal bool Receive(string methodName, object value, bool hasValue)
+        internal bool Receive(string methodName, object value)
         {
             if (!m_active) return false;
             bool received = false;
@@ -400,13 +400,8 @@ namespace UnityEngine
 
     public enum Space { World = 0, Self = 1 }
 
-    public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class RPC : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class AddComponentMenu : Attribute
