@@ -9,7 +9,7 @@ namespace UnityEngine
     // One fixed frame of 0.02 s.
     public static class Time
     {
-        public const float k_frame = 0.02f;
+        const float k_frame = 0.02f;
         internal static int s_frames;
         public static float deltaTime { get { return k_frame; } }
         public static float time { get { return s_frames * k_frame; } }
@@ -229,9 +229,8 @@ namespace UnityEngine
         {
             get
             {
-                foreach (GameObject g in GameObject.s_all)
-                    if (g.active && g.tag == "MainCamera" && g.GetComponent<Camera>() != null) return g.GetComponent<Camera>();
-                return null;
+                GameObject g = GameObject.s_all.Find(o => o.active && o.tag == "MainCamera" && o.GetComponent<Camera>() != null);
+                return g != null ? g.GetComponent<Camera>() : null;
             }
         }
     }
@@ -277,10 +276,7 @@ namespace UnityEngine
             return true;
         }
     }
-}
 
-namespace UnityEngine
-{
     // The host's side of the stand-in: what the engine does between the scripts' calls.
     public static class Host
     {

@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         public Font font;
         public GUIStyleState normal = new GUIStyleState();
-        public GUIStyle() { }
     }
 
     public class GUIStyleState
