@@ -275,16 +275,25 @@ namespace UnityEngine
             m_startTime = Time.time;
             return true;
         }
-    }
 
-    // The host's side of the stand-in: what the engine does between the scripts' calls.
-    public static class Host
-    {
-        // Runs one frame of 0.02 s; objects whose destruction is due go at its end.
-        public static void Frame()
+        // Puts the playing clip's curves at the current time onto the named children.
+        internal void Sample()
         {
-            Object.DestroyDue();
-            Time.s_frames++;
+            if (m_playing == null) return;
+            float length = 0;
+            foreach (var c in m_playing.m_curves) length = Mathf.Max(length, c.Value.Value[c.Value.Value.length - 1].time);
+            float t = Time.time - m_startTime;
+            if (m_playing.wrapMode == WrapMode.Loop && length > 0) t %= length;
+            foreach (var c in m_playing.m_curves)
+            {
+                Transform target = c.Key == "" ? transform : transform.Find(c.Key);
+                string property = c.Value.Key;
+                if (target == null || !property.StartsWith("m_LocalPosition.")) continue;
+                float v = c.Value.Value.Evaluate(t);
+                if (property.EndsWith("x")) target.localPosition.x = v;
+                else if (property.EndsWith("y")) target.localPosition.y = v;
+                else target.localPosition.z = v;
+            }
         }
     }
 }

@@ -1,6 +1,8 @@
 // Stand-in for the engine's immediate-mode GUI (UnityEngine): GUI, GUILayout, styles, skins and events.
-// Here each control is plain: buttons are not pressed and values come back as they were given.
+// Each OnGUI pass is written down as lines of text for the host to print; the host's click, typed text
+// and slider value go to the first matching control of the next pass.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -32,7 +34,7 @@ namespace UnityEngine
     public class Event
     {
         public static Event current { get; internal set; } = new Event();
-        public EventType type = EventType.Layout;
+        public EventType type = EventType.Repaint;
         public char character;
     }
 
@@ -40,27 +42,91 @@ namespace UnityEngine
     {
         public static void RotateAroundPivot(float angle, Vector2 pivotPoint)
         {
-            GUI.rotation += angle;
+            GUI.s_rotation += angle;
         }
     }
 
     public static class GUI
     {
-        internal static float rotation;
+        internal static float s_rotation;
+        internal static List<string> s_drawn = new List<string>();
+        internal static string s_indent = "";
+        internal static string s_click, s_typed;
+        internal static int s_slide, s_sliders;
+        internal static float s_slideValue;
+        static Matrix4x4 s_matrix = Matrix4x4.identity;
+
         public delegate void WindowFunction(int id);
         public static GUISkin skin { get; set; } = new GUISkin();
         public static int depth { get; set; }
-        public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
+        // Setting the matrix ends the rotation in force.
+        public static Matrix4x4 matrix { get { return s_matrix; } set { s_matrix = value; s_rotation = 0; } }
 
-        public static void Label(Rect position, string text) { }
-        public static void Label(Rect position, string text, GUIStyle style) { }
-        public static void Box(Rect position, string text) { }
-        public static bool Button(Rect position, string text) { return false; }
-        public static bool Toggle(Rect position, bool value, string text) { return value; }
-        public static string TextField(Rect position, string text) { return text; }
-        public static string TextField(Rect position, string text, int maxLength) { return text; }
-        public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) { return value; }
-        public static void DrawTexture(Rect position, Texture image) { }
+        // A label drawn again right after itself (a drop shadow) is written once.
+        internal static void Draw(string line)
+        {
+            line = s_indent + line;
+            if (!(line.TrimStart().StartsWith("label ") && s_drawn.Count > 0 && s_drawn[s_drawn.Count - 1] == line)) s_drawn.Add(line);
+        }
+
+        internal static bool Clicked(string text)
+        {
+            if (s_click == null || !string.Equals(text.Trim(), s_click, StringComparison.OrdinalIgnoreCase)) return false;
+            s_click = null;
+            return true;
+        }
+
+        internal static string Edit(string text, int maxLength)
+        {
+            if (s_typed != null)
+            {
+                text = s_typed.Length > maxLength ? s_typed.Substring(0, maxLength) : s_typed;
+                s_typed = null;
+            }
+            Draw("textfield \"" + text + "\"");
+            return text;
+        }
+
+        internal static int Choose(string kind, int selected, string[] texts)
+        {
+            for (int i = 0; i < texts.Length; i++) if (Clicked(texts[i])) selected = i;
+            var entries = new List<string>();
+            for (int i = 0; i < texts.Length; i++) entries.Add(i == selected ? "[" + texts[i].Trim() + "]" : texts[i].Trim());
+            Draw(kind + " " + string.Join(" | ", entries));
+            return selected;
+        }
+
+        public static void Label(Rect position, string text) { Draw("label " + text); }
+        public static void Label(Rect position, string text, GUIStyle style) { Draw("label " + text); }
+        public static void Box(Rect position, string text) { Draw("box " + text); }
+        public static bool Button(Rect position, string text)
+        {
+            Draw("button [" + text.Trim() + "]");
+            return Clicked(text);
+        }
+        public static bool Toggle(Rect position, bool value, string text)
+        {
+            if (Clicked(text)) value = !value;
+            Draw("toggle [" + (value ? "x" : " ") + "] " + text);
+            return value;
+        }
+        public static string TextField(Rect position, string text) { return Edit(text, int.MaxValue); }
+        public static string TextField(Rect position, string text, int maxLength) { return Edit(text, maxLength); }
+        public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue)
+        {
+            if (++s_sliders == s_slide)
+            {
+                value = Mathf.Clamp(s_slideValue, Math.Min(leftValue, rightValue), Math.Max(leftValue, rightValue));
+                s_slide = 0;
+            }
+            Draw("slider " + s_sliders + ": " + value.ToString("0.###") + " (" + leftValue + ".." + rightValue + ")");
+            return value;
+        }
+        public static void DrawTexture(Rect position, Texture image)
+        {
+            Draw("texture " + (image ? image.name : "") + " (" + position.x + ", " + position.y + ", " + position.width + ", " + position.height + ")" +
+                (s_rotation != 0 ? " rotated " + s_rotation.ToString("0.#") : ""));
+        }
         public static void BeginGroup(Rect position) { }
         public static void EndGroup() { }
         public static void DragWindow() { }
@@ -75,17 +141,20 @@ namespace UnityEngine
         public static GUILayoutOption Height(float height) { return new GUILayoutOption("height", height); }
         public static Rect Window(int id, Rect clientRect, GUI.WindowFunction func, string text, params GUILayoutOption[] options)
         {
+            GUI.Draw("window " + text);
+            GUI.s_indent += "  ";
             func(id);
+            GUI.s_indent = GUI.s_indent.Substring(2);
             return clientRect;
         }
-        public static void Label(string text, params GUILayoutOption[] options) { }
-        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
-        public static void Box(string text, params GUILayoutOption[] options) { }
-        public static bool Button(string text, params GUILayoutOption[] options) { return false; }
-        public static string TextField(string text, params GUILayoutOption[] options) { return text; }
-        public static string TextField(string text, int maxLength, params GUILayoutOption[] options) { return text; }
-        public static int Toolbar(int selected, string[] texts, params GUILayoutOption[] options) { return selected; }
-        public static int SelectionGrid(int selected, string[] texts, int xCount, params GUILayoutOption[] options) { return selected; }
+        public static void Label(string text, params GUILayoutOption[] options) { GUI.Label(new Rect(), text); }
+        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.Label(new Rect(), text); }
+        public static void Box(string text, params GUILayoutOption[] options) { GUI.Box(new Rect(), text); }
+        public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Button(new Rect(), text); }
+        public static string TextField(string text, params GUILayoutOption[] options) { return GUI.Edit(text, int.MaxValue); }
+        public static string TextField(string text, int maxLength, params GUILayoutOption[] options) { return GUI.Edit(text, maxLength); }
+        public static int Toolbar(int selected, string[] texts, params GUILayoutOption[] options) { return GUI.Choose("toolbar", selected, texts); }
+        public static int SelectionGrid(int selected, string[] texts, int xCount, params GUILayoutOption[] options) { return GUI.Choose("grid", selected, texts); }
         public static void Space(float pixels) { }
         public static void FlexibleSpace() { }
         public static void BeginHorizontal(params GUILayoutOption[] options) { }

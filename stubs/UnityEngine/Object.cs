@@ -27,14 +27,14 @@ namespace UnityEngine
         public override int GetHashCode() { return m_id; }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
-        public static Object Instantiate(Object original) { return Clone(original); }
-
+        // The copy wakes in its place.
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
             Object copy = Clone(original);
             Transform t = copy is GameObject go ? go.transform : ((Component)copy).transform;
             t.position = position;
             t.rotation = rotation;
+            t.gameObject.WakeAll();
             return copy;
         }
 
@@ -86,8 +86,6 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>();
             GameObject copy = CloneHierarchy(source, map);
             copy.name = source.name + "(Clone)";
-            copy.transform.position = source.transform.position;
-            copy.transform.rotation = source.transform.rotation;
             foreach (var pair in map)
                 if (pair.Key is Component && !(pair.Key is Transform)) CopyFields(pair.Key, pair.Value, map);
             return map[original];
@@ -155,6 +153,7 @@ namespace UnityEngine
         internal static readonly List<GameObject> s_all = new List<GameObject>();
         internal readonly List<Component> m_components = new List<Component>();
         internal bool m_active = true;
+        internal bool m_prefab;
         public string tag = "Untagged";
         public int layer;
 
@@ -174,7 +173,44 @@ namespace UnityEngine
 
         public Transform transform { get { return (Transform)m_components[0]; } }
         public GameObject gameObject { get { return this; } }
-        public bool active { get { return m_active; } set { m_active = value; } }
+
+        // Activating an object wakes its scripts; deactivating it disables them.
+        public bool active
+        {
+            get { return m_active; }
+            set
+            {
+                if (m_active == value) return;
+                m_active = value;
+                if (m_prefab) return;
+                if (value) Wake();
+                else foreach (Component c in m_components.ToArray())
+                        if (c is MonoBehaviour s && s.m_awoken && s.enabled) s.Call("OnDisable");
+            }
+        }
+
+        // Scripts that never woke get Main (where a script has one) and Awake; enabled ones get OnEnable.
+        internal void Wake()
+        {
+            foreach (Component c in m_components.ToArray())
+            {
+                if (!(c is MonoBehaviour s) || s.m_destroyed) continue;
+                if (!s.m_awoken)
+                {
+                    s.m_awoken = true;
+                    s.Call("Main");
+                    s.Call("Awake");
+                }
+                if (s.enabled) s.Call("OnEnable");
+            }
+        }
+
+        // Wakes a new hierarchy: every active object in it.
+        internal void WakeAll()
+        {
+            if (m_active) Wake();
+            foreach (Transform child in transform.Children()) child.gameObject.WakeAll();
+        }
 
         public void SetActiveRecursively(bool state)
         {
@@ -291,12 +327,46 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         bool m_enabled = true;
-        public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
+        public bool enabled
+        {
+            get { return m_enabled; }
+            set
+            {
+                if (m_enabled == value) return;
+                m_enabled = value;
+                EnabledChanged();
+            }
+        }
+        internal virtual void EnabledChanged() { }
     }
 
     public class MonoBehaviour : Behaviour
     {
+        static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> s_methods = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
+        internal bool m_awoken, m_started;
+
         public static void print(object message) { Debug.Log(message); }
+
+        internal override void EnabledChanged()
+        {
+            if (m_awoken && gameObject.m_active && !gameObject.m_prefab) Call(enabled ? "OnEnable" : "OnDisable");
+        }
+
+        // Calls the script's method of that name without parameters, private ones included; a throw is logged.
+        internal void Call(string method)
+        {
+            var key = new KeyValuePair<Type, string>(GetType(), method);
+            MethodInfo m;
+            if (!s_methods.TryGetValue(key, out m))
+            {
+                for (Type t = GetType(); m == null && t != typeof(MonoBehaviour); t = t.BaseType)
+                    m = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                s_methods[key] = m;
+            }
+            if (m == null) return;
+            try { m.Invoke(this, null); }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+        }
     }
 
     public class Transform : Component, IEnumerable
