@@ -34,9 +34,10 @@ namespace Example
                 case "quit": return false;
                 case "wait": Wait(Number(rest)); break;
                 case "key":
-                    Host.Press(Key(rest));
+                    KeyCode key = Key(rest);
+                    Host.Press(key);
                     Host.Frame();
-                    Host.Release(Key(rest));
+                    Host.Release(key);
                     Host.Frame();
                     break;
                 case "hold":
@@ -123,7 +124,7 @@ namespace Example
         {
             if (value == null) return "null";
             if (value is UnityEngine.Object o) return o ? o.name : "null";
-            if (value is string || !(value is IEnumerable list)) return Convert.ToString(value, CultureInfo.InvariantCulture) ?? "null";
+            if (value is string || !(value is IEnumerable list)) return Convert.ToString(value, CultureInfo.InvariantCulture);
             var items = new System.Collections.Generic.List<string>();
             foreach (object item in list) items.Add(Format(item));
             return "[" + string.Join(", ", items) + "]";

@@ -73,23 +73,23 @@ namespace Example
             var boot = Make("BootDemo").AddComponent<BootDemo>();
             boot.m_target = target.transform;
 
-            CineAction next = Cine("Cine6", CineAction.Action.e_LoadLevel, 0, null, "MainMenu");
-            next = Cine("Cine5", CineAction.Action.e_DesActivate, 1, next, null, logo);
-            next = Cine("Cine4", CineAction.Action.e_DesactivateComponent, 1, next, null, title, "guitexture");
-            next = Cine("Cine3", CineAction.Action.e_ActivateComponent, 2, next, null, title, "guitexture");
-            next = Cine("Cine2", CineAction.Action.e_SendMessageTo, 3, next, null, boot.gameObject, "BootDemo", "BloomADonf");
-            next = Cine("Cine1", CineAction.Action.e_Activate, 1, next, null, logo);
+            CineAction next = Cine("Cine6", CineAction.Action.e_LoadLevel, 0, null, null, "MainMenu");
+            next = Cine("Cine5", CineAction.Action.e_DesActivate, 1, next, logo);
+            next = Cine("Cine4", CineAction.Action.e_DesactivateComponent, 1, next, title, "guitexture");
+            next = Cine("Cine3", CineAction.Action.e_ActivateComponent, 2, next, title, "guitexture");
+            next = Cine("Cine2", CineAction.Action.e_SendMessageTo, 3, next, boot.gameObject, "BootDemo", "BloomADonf");
+            next = Cine("Cine1", CineAction.Action.e_Activate, 1, next, logo);
             boot.m_cine1 = next.transform;
         }
 
-        static CineAction Cine(string name, CineAction.Action action, float duration, CineAction next, string level, GameObject target = null, params string[] arguments)
+        static CineAction Cine(string name, CineAction.Action action, float duration, CineAction next, GameObject target, params string[] arguments)
         {
             var step = Make(name);
             var cine = step.AddComponent<CineAction>();
             cine.m_action = action;
             cine.m_duration = duration;
             cine.m_targets = target ? new[] { target.transform } : new Transform[0];
-            cine.m_arguments = level != null ? new[] { level } : arguments;
+            cine.m_arguments = arguments;
             cine.m_next_cineaction = next ? next.transform : null;
             cine.m_then_desactivate = true;
             step.active = false;

@@ -65,8 +65,9 @@ namespace UnityEngine
         // A label drawn again right after itself (a drop shadow) is written once.
         internal static void Draw(string line)
         {
+            bool label = line.StartsWith("label ");
             line = s_indent + line;
-            if (!(line.TrimStart().StartsWith("label ") && s_drawn.Count > 0 && s_drawn[s_drawn.Count - 1] == line)) s_drawn.Add(line);
+            if (!(label && s_drawn.Count > 0 && s_drawn[s_drawn.Count - 1] == line)) s_drawn.Add(line);
         }
 
         internal static bool Clicked(string text)

@@ -68,13 +68,8 @@ namespace UnityEngine
         // Finds an object by its path from the root, inactive ones too.
         public static GameObject Find(string path)
         {
-            foreach (GameObject g in GameObject.s_all.ToArray())
-                if (g.transform.parent == null)
-                {
-                    Transform t = g.transform.Find("/" + path.TrimStart('/'));
-                    if (t != null) return t.gameObject;
-                }
-            return null;
+            Transform t = Transform.FromRoot(path.TrimStart('/'));
+            return t != null ? t.gameObject : null;
         }
 
         public static List<MonoBehaviour> Scripts(GameObject g)

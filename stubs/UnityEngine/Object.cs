@@ -447,17 +447,7 @@ namespace UnityEngine
         // Children by name or path, inactive ones too; a leading "/" starts at the root.
         public Transform Find(string name)
         {
-            if (name.StartsWith("/"))
-            {
-                string[] parts = name.Substring(1).Split(new[] { '/' }, 2);
-                foreach (GameObject g in GameObject.s_all.ToArray())
-                    if (g.transform.m_parent == null && g.name == parts[0])
-                    {
-                        Transform t = parts.Length == 1 ? g.transform : g.transform.Find(parts[1]);
-                        if (t != null) return t;
-                    }
-                return null;
-            }
+            if (name.StartsWith("/")) return FromRoot(name.Substring(1));
             Transform cur = this;
             foreach (string part in name.Split('/'))
             {
@@ -465,6 +455,19 @@ namespace UnityEngine
                 if (cur == null) return null;
             }
             return cur;
+        }
+
+        // A path whose first part names a root object, inactive ones too.
+        internal static Transform FromRoot(string path)
+        {
+            string[] parts = path.Split(new[] { '/' }, 2);
+            foreach (GameObject g in GameObject.s_all.ToArray())
+                if (g.transform.m_parent == null && g.name == parts[0])
+                {
+                    Transform t = parts.Length == 1 ? g.transform : g.transform.Find(parts[1]);
+                    if (t != null) return t;
+                }
+            return null;
         }
     }
 
