@@ -75,10 +75,27 @@ namespace UnityEngine
             return (GetKey(pos) || GetKey(pos2) ? 1f : 0f) - (GetKey(neg) || GetKey(neg2) ? 1f : 0f);
         }
 
+        // The two key axes move toward their keys at 3 a second (at once to 0 when turned back), as the
+        // engine's default axes do; the host moves them at the start of each frame.
+        internal static float s_horizontal, s_vertical;
+
+        internal static void MoveAxes()
+        {
+            s_horizontal = Move(s_horizontal, Pair(KeyCode.LeftArrow, KeyCode.A, KeyCode.RightArrow, KeyCode.D));
+            s_vertical = Move(s_vertical, Pair(KeyCode.DownArrow, KeyCode.S, KeyCode.UpArrow, KeyCode.W));
+        }
+
+        static float Move(float value, float target)
+        {
+            if (value * target < 0) value = 0;
+            float step = 3f * Time.deltaTime;
+            return Math.Abs(target - value) <= step ? target : value + Math.Sign(target - value) * step;
+        }
+
         public static float GetAxis(string name)
         {
-            if (name == "Horizontal") return Pair(KeyCode.LeftArrow, KeyCode.A, KeyCode.RightArrow, KeyCode.D);
-            if (name == "Vertical") return Pair(KeyCode.DownArrow, KeyCode.S, KeyCode.UpArrow, KeyCode.W);
+            if (name == "Horizontal") return s_horizontal;
+            if (name == "Vertical") return s_vertical;
             return GetButton(name) ? 1f : 0f;
         }
     }
@@ -214,11 +231,30 @@ namespace UnityEngine
             return m_colors.TryGetValue(propertyName, out c) ? c : Color.white;
         }
         public void SetColor(string propertyName, Color color) { m_colors[propertyName] = color; }
+
+        internal Material Copy()
+        {
+            var copy = new Material { name = name + " (Instance)" };
+            foreach (var c in m_colors) copy.m_colors[c.Key] = c.Value;
+            return copy;
+        }
     }
 
     public class Renderer : Component
     {
-        public Material[] materials = new Material[0];
+        Material[] m_materials = new Material[0];
+        bool m_own;
+        // The first read gives this renderer copies of its materials of its own, as the engine does.
+        public Material[] materials
+        {
+            get
+            {
+                if (!m_own) m_materials = Array.ConvertAll(m_materials, m => m ? m.Copy() : m);
+                m_own = true;
+                return m_materials;
+            }
+            set { m_materials = value; m_own = false; }
+        }
     }
 
     public class MeshRenderer : Renderer { }

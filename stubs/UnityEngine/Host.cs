@@ -25,6 +25,7 @@ namespace UnityEngine
             Input.s_held.Clear();
             Input.s_down.Clear();
             Input.s_up.Clear();
+            Input.s_horizontal = Input.s_vertical = 0;
             GUI.s_click = GUI.s_typed = null;
             GUI.s_slide = 0;
             screen = new List<string>();
@@ -122,12 +123,15 @@ namespace UnityEngine
             return taken;
         }
 
-        // One frame of 0.02 s: Start where due, FixedUpdate, Update, animations, LateUpdate, the OnGUI pass
-        // (a key pressed this frame is its KeyDown event), then destruction and a level load that are due.
+        // One frame of 0.02 s: Start where due, FixedUpdate, the physics step, Update, animations, LateUpdate, the
+        // OnGUI pass (a key pressed this frame is its KeyDown event) and the GUI texts, then destruction and a
+        // level load that are due.
         public static void Frame()
         {
+            Input.MoveAxes();
             foreach (MonoBehaviour s in Live()) Ready(s);
             Run("FixedUpdate");
+            Physics.Step(Time.deltaTime);
             Run("Update");
             foreach (GameObject g in GameObject.s_all.ToArray())
             {
@@ -152,6 +156,11 @@ namespace UnityEngine
                     Ready(s);
                     s.Call("OnGUI");
                 }
+            foreach (GameObject g in GameObject.s_all.ToArray())
+            {
+                GUIText text = g.m_active ? g.guiText : null;
+                if (text && text.enabled) GUI.s_drawn.Add("text " + text.text);
+            }
             screen = GUI.s_drawn;
 
             Object.DestroyDue();
