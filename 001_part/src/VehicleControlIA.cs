@@ -252,7 +252,7 @@ public class VehicleControlIA : MonoBehaviour
             // Optimisation : On peut sans doute déterminer son sens plus rapidement que ca 
             Vector3 cross = Vector3.Cross(m_current_vehicle.transform.forward, objective);
             float sign = cross.y;
-            sign /= Mathf.Abs(sign);
+            sign = sign < 0 ? -1f : 1f;
             m_angle_to_current_objective *= sign;
         }
         else
@@ -266,7 +266,7 @@ public class VehicleControlIA : MonoBehaviour
 
             Vector3 cross = Vector3.Cross(m_current_vehicle.transform.forward, objective);
             float sign = cross.y;
-            sign /= Mathf.Abs(sign);
+            sign = sign < 0 ? -1f : 1f;
             m_angle_to_current_objective *= sign;
         }
     }
@@ -576,7 +576,7 @@ public class VehicleControlIA : MonoBehaviour
         if (Mathf.Abs(m_angle_to_current_objective) > 20f || m_current_vehicle.CurrentVelocityKMH < 5f)
         {
             m_VerticalAxis = -1;
-            m_HorizontalAxis = -sign / Mathf.Abs(sign);
+            m_HorizontalAxis = sign < 0 ? 1f : -1f;
             m_stuckTime--;
         }
         else
