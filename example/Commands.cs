@@ -41,11 +41,12 @@ namespace Example
                     Host.Frame();
                     break;
                 case "hold":
+                    // Keys held together, as "up+right".
                     int space = rest.LastIndexOf(' ');
-                    KeyCode held = Key(rest.Substring(0, Math.Max(space, 0)));
-                    Host.Press(held);
+                    KeyCode[] held = Array.ConvertAll(rest.Substring(0, Math.Max(space, 0)).Split('+'), Key);
+                    foreach (KeyCode k in held) Host.Press(k);
                     Wait(Number(rest.Substring(space + 1)));
-                    Host.Release(held);
+                    foreach (KeyCode k in held) Host.Release(k);
                     Host.Frame();
                     break;
                 case "click":
@@ -75,7 +76,7 @@ namespace Example
                     Host.Frame();
                     break;
                 default:
-                    Console.WriteLine("commands: wait SECONDS | key NAME | hold NAME SECONDS | click TEXT | type TEXT | slide N VALUE | screen | show /PATH | send OBJECT METHOD ARG | quit");
+                    Console.WriteLine("commands: wait SECONDS | key NAME | hold NAME[+NAME] SECONDS | click TEXT | type TEXT | slide N VALUE | screen | show /PATH | send OBJECT METHOD ARG | quit");
                     break;
             }
             return true;
