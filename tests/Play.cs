@@ -28,4 +28,10 @@ public abstract class Play
     // From the boot intro to the main menu, then to the game menu.
     protected void ToMainMenu() { Do("wait 10"); }
     protected void ToMenuGame() { Do("wait 10", "key space"); }
+    // The offline race on Track01 from the game menu, and SandBoxDev from the developer menu.
+    protected void ToTrainingRace() { Do("wait 10", "key space", "click Training", "click Go"); }
+    protected void ToSandBox() { Do("wait 10", "click SandBoxDev", "wait 0.1"); }
+
+    protected static Transform Car(int slot) { return Master.m_players[slot].m_car; }
+    protected static T Find<T>(string path) where T : Component { return Host.Find(path).GetComponent<T>(); }
 }
