@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -138,5 +139,210 @@ public class KongTests : Play
         Assert.Equal("bob", kong.username);
         Assert.Equal("", PlayerPrefs.GetString("nickname"));
         Assert.DoesNotContain("Error", log.ToString());
+    }
+}
+
+public class RaceRuleTests : Play
+{
+    [Fact]
+    public void CheckpointsCountOnlyInOrderAndTheFinishRanksACarOnce()
+    {
+        ToTrainingRace();
+        Transform car = Car(7);
+        var checkpoint = RaceTrigger.RaceTriggerType.e_CheckpointTrigger;
+        var finish = RaceTrigger.RaceTriggerType.e_RaceCompleteTrigger;
+        Master.OnRaceTrigger(car, checkpoint, 1);
+        Assert.Equal(-1, Master.m_players[7].m_current_racetrigger);
+        Master.OnRaceTrigger(car, checkpoint, 0);
+        Master.OnRaceTrigger(car, checkpoint, 0);
+        Assert.Equal(0, Master.m_players[7].m_current_racetrigger);
+        Master.OnRaceTrigger(car, finish, 3);
+        Assert.Empty(Master.m_rankings);
+        Master.OnRaceTrigger(car, checkpoint, 1);
+        Master.OnRaceTrigger(car, checkpoint, 2);
+        Master.OnRaceTrigger(car, finish, 3);
+        Master.OnRaceTrigger(car, finish, 3);
+        Assert.Single(Master.m_rankings);
+        Assert.True(car.GetComponent<VehicleScript>().bforcebreak);
+        Master.OnRaceTrigger(Host.Find("/Ground").transform, checkpoint, 0);
+        Assert.Single(Master.m_rankings);
+    }
+
+    [Fact]
+    public void RankPointsFallByFinishingPlaceAndOnlyTheLocalPlayerGetsAPointsLine()
+    {
+        ToTrainingRace();
+        Master.OnRaceCompleteForPlayer(0);
+        Master.OnRaceCompleteForPlayer(1);
+        Do("wait 0.02");
+        Assert.Contains("label 2-IA", Screen);
+        Assert.DoesNotContain("Points added", Screen);
+        Master.OnRaceCompleteForPlayer(7);
+        Do("wait 0.02");
+        Assert.Contains("label 1-IA\nlabel 2-IA\nlabel 3-" + Master.m_MyName + "**=>  +8 Points added**", Screen);
+    }
+
+    [Fact]
+    public void GearboxShiftsUpWithRpmAndThrottleDownOneASecondAndByHandAfterG()
+    {
+        ToTrainingRace();
+        VehicleScript car = Car(7).GetComponent<VehicleScript>();
+        Do("hold up 3");
+        int top = car.CurrentGear;
+        Assert.True(top >= 2);
+        Do("wait 1.5");
+        Assert.Equal(top - 1, car.CurrentGear);
+        Do("key g", "hold up 2");
+        Assert.Equal(top - 1, car.CurrentGear);
+        Do("key f");
+        Assert.Equal(top, car.CurrentGear);
+        Do("key d");
+        Assert.Equal(top, car.CurrentGear);
+        Do("wait 1", "key d");
+        Assert.Equal(top - 1, car.CurrentGear);
+        Do("key g");
+        Assert.True(car.IsAutGearBox);
+    }
+}
+
+public class DriverRuleTests : Play
+{
+    static Transform Vehicle(string name, float z, float kmh)
+    {
+        var g = new GameObject(name);
+        g.transform.position = new Vector3(0, 0, z);
+        g.AddComponent<VehicleScript>().CurrentVelocityKMH = kmh;
+        g.AddComponent<VehicleControlIA>().enabled = false;
+        return g.transform;
+    }
+
+    [Fact]
+    public void AvoidanceUnitPassesASlowerCarBesideItAndWaitsAfterAnAbort()
+    {
+        Host.Reset();
+        for (int i = 0; i < 150; i++) Host.Frame();
+        Transform me = Vehicle("Me", -20, 80), slow = Vehicle("Slow", 0, 50);
+        var unit = new AvoidanceUnit(me);
+        unit.Init(Vehicle("Fast", 0, 100), e_direction.eRight);
+        slow.GetComponent<VehicleControlIA>().m_distanceToOptimalPath = 3;
+        unit.Init(slow, e_direction.eRight);
+        Assert.False(unit.IsActive());
+
+        slow.GetComponent<VehicleControlIA>().m_distanceToOptimalPath = 0;
+        unit.Init(slow, e_direction.eRight);
+        Assert.True(unit.IsActive());
+        unit.Update();
+        Assert.Equal(new Vector3(5, 0, -5), unit.getTarget());
+        me.position = new Vector3(5, 0, -4);
+        unit.Update();
+        Assert.Equal(new Vector3(5, 0, 5), unit.getTarget());
+        me.position = new Vector3(5, 0, 6);
+        unit.Update();
+        Assert.True(unit.HasFinished());
+
+        unit.Init(slow, e_direction.eLeft);
+        unit.Update();
+        Assert.Equal(new Vector3(-5, 0, -5), unit.getTarget());
+        slow.GetComponent<VehicleScript>().CurrentVelocityKMH = 90;
+        unit.Update();
+        Assert.False(unit.IsActive());
+        slow.GetComponent<VehicleScript>().CurrentVelocityKMH = 50;
+        unit.Init(slow, e_direction.eLeft);
+        Assert.False(unit.IsActive());
+    }
+
+    [Fact]
+    public void NearCarsAreReportedInFrontOrBehindAndBySideWithinTwentyMetres()
+    {
+        ToTrainingRace();
+        for (int i = 0; i < 8; i++)
+        {
+            Car(i).GetComponent<VehicleControlIA>().enabled = false;
+            Car(i).position = new Vector3(i * 100, 0.35f, 1000);
+        }
+        Car(1).position = new Vector3(0, 0.35f, 1010);
+        Car(2).position = new Vector3(-5, 0.35f, 995);
+        Car(3).position = new Vector3(5, 0.35f, 1005);
+        Car(4).position = new Vector3(0, 0.35f, 1020);
+        Do("wait 0.02");
+        var events = new List<IAEvent>();
+        Master.GetComponent<IAManagement>().getEventsForCar(0, ref events);
+        Assert.Equal(3, events.Count);
+        IAEvent ahead = events.Find(e => e.m_object == Car(1)), behind = events.Find(e => e.m_object == Car(2)), beside = events.Find(e => e.m_object == Car(3));
+        Assert.Equal(e_eventType.eNearCar, ahead.m_event);
+        Assert.Equal(10f, ahead.m_distance, 3);
+        Assert.Equal(e_position.eFront, ahead.m_position);
+        Assert.Equal(e_direction.eCenter, ahead.m_direction);
+        Assert.Equal(e_position.eback, behind.m_position);
+        Assert.Equal(e_position.eFront, beside.m_position);
+        // The side is the sign of the cross product of the way to the other car and the race direction.
+        Assert.Equal(e_direction.eRight, behind.m_direction);
+        Assert.Equal(e_direction.eLeft, beside.m_direction);
+    }
+}
+
+public class CameraAndDashboardRuleTests : Play
+{
+    [Fact]
+    public void CameraModesCycleThroughTheMountsShiftLooksBackAndSpotModeTakesTheNearestSpot()
+    {
+        ToTrainingRace();
+        FixedCam cam = Host.Find("/Main Camera").GetComponent<FixedCam>();
+        string[] mounts = { "CameraSide", "PLAYER7", "CameraBumper", "CameraCapot" };
+        CameraMode[] modes = { CameraMode.camera_side, CameraMode.camera_follow, CameraMode.camera_bumper, CameraMode.camera_capot };
+        for (int i = 0; i < 4; i++)
+        {
+            cam.SelectNextCameraMode();
+            Assert.Equal(modes[i], cam.cameraMode);
+            Assert.Equal(mounts[i], cam.offset.name);
+        }
+        Host.Press(KeyCode.LeftShift);
+        Host.Frame();
+        Host.Release(KeyCode.LeftShift);
+        Assert.Equal(CameraMode.camera_side, cam.cameraMode);
+        Assert.True(Vector3.Angle(cam.transform.forward, -cam.offset.forward) < 1);
+        Assert.True((cam.transform.position - (cam.offset.position + new Vector3(0, 0.5f, 0) - cam.offset.forward * 2)).magnitude < 0.01f);
+
+        cam.cameraMode = CameraMode.camera_spot;
+        Do("wait 0.02");
+        Assert.Equal(0, cam.currspotidx);
+        Assert.Equal(Host.Find("/CameraSpots/Spot0").transform.position, cam.transform.position);
+        Car(7).position = new Vector3(150, 0.35f, 400);
+        Do("wait 0.02");
+        Assert.Equal(2, cam.currspotidx);
+    }
+
+    [Fact]
+    public void GaugeAngleIsClampedToTheValuesZeroAndHundred()
+    {
+        ToSandBox();
+        compteur gauge = Host.Find("/Gauge").GetComponent<compteur>();
+        gauge.Value = -20;
+        Do("wait 0.02");
+        Assert.Contains("texture needle (32, 32, 10, 10) rotated -125.2", Screen);
+        gauge.Value = 150;
+        Do("wait 0.02");
+        Assert.Contains("texture needle (32, 32, 10, 10) rotated 123.9", Screen);
+    }
+
+    [Fact]
+    public void EngineLayersTakeTheirVolumeFromRpmAndThrottle()
+    {
+        ToTrainingRace();
+        Do("wait 0.1");
+        VehicleAudio audio = Car(7).Find("VehicleAudio(Clone)").GetComponent<VehicleAudio>();
+        audio.blinked = false;
+        audio.MaxEngineRPM = 3000;
+        audio.EngineRPM = 1500;
+        audio.Throttle = 0.5f;
+        Do("wait 0.02");
+        Assert.Equal(0.5f, audio.low_on_obj.audio.volume, 3);
+        Assert.Equal(0.75f, audio.low_off_obj.audio.volume, 3);
+        Assert.Equal(0.25f, audio.idle_obj.audio.volume, 3);
+        Assert.Equal(1.325f, audio.hi_on_obj.audio.pitch, 3);
+        audio.Throttle = 0;
+        Do("wait 0.02");
+        Assert.Equal(0f, audio.mid_on_obj.audio.volume, 3);
+        Assert.Equal(0.5f, audio.mid_off_obj.audio.volume, 3);
     }
 }
