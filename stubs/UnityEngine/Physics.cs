@@ -192,12 +192,11 @@ namespace UnityEngine
             Vector3 down = body.transform.rotation * new Vector3(0, -1, 0);
             isGrounded = Physics.Raycast(new Ray(transform.position, down), out hit, radius + k_suspension);
             m_ground = isGrounded ? hit.collider : null;
-            Vector3 along = Forward(body);
-            rpm = Vector3.Dot(body.velocity, along) / (2f * (float)Math.PI * radius) * 60f;
+            rpm = Vector3.Dot(body.velocity, Forward()) / (2f * (float)Math.PI * radius) * 60f;
             return isGrounded;
         }
 
-        Vector3 Forward(Rigidbody body)
+        Vector3 Forward()
         {
             return transform.rotation * Quaternion.Euler(0, steerAngle, 0) * Vector3.forward;
         }
@@ -210,7 +209,7 @@ namespace UnityEngine
                 body.velocity = up * Vector3.Dot(body.velocity, up);
                 return;
             }
-            Vector3 along = Forward(body);
+            Vector3 along = Forward();
             float grip = forwardFriction.stiffness * k_frictionForce / body.mass * dt;
             body.velocity += along * Mathf.Clamp(motorTorque / radius / body.mass * dt, -grip, grip);
             Vector3 side = Vector3.Cross(up, along);
