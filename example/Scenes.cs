@@ -160,6 +160,7 @@ namespace Example
         {
             Make("OptionPanel").AddComponent<GUIOptionPanel>().m_bShow = true;
         }
+
         // The track: a loop of two 400 m straights joined by half circles of 80 m radius, run clockwise
         // from the finish line at the origin; s is the distance along it.
         const float k_straight = 400, k_radius = 80;
@@ -171,7 +172,7 @@ namespace Example
             s = s % s_lap;
             float[] ends = { k_straight, k_straight + s_half, 2 * k_straight + s_half, s_lap };
             if (s < ends[0]) { heading = 0; return new Vector3(0, 0, s); }
-            if (s < ends[2] && s >= ends[1]) { heading = 180; return new Vector3(2 * k_radius, 0, k_straight - (s - ends[1])); }
+            if (s >= ends[1] && s < ends[2]) { heading = 180; return new Vector3(2 * k_radius, 0, k_straight - (s - ends[1])); }
             bool first = s < ends[1];
             double turn = (first ? 0 : System.Math.PI) + (s - (first ? ends[0] : ends[2])) / k_radius;
             heading = (float)(turn * 180 / System.Math.PI);
