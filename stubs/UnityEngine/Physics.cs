@@ -286,22 +286,21 @@ namespace UnityEngine
         internal static void Step(float dt)
         {
             List<Collider> colliders = Colliders();
-            foreach (Collider c in colliders.ToArray())
-                if (c.Body() == null) colliders.Remove(c);
+            List<Collider> triggers = colliders.FindAll(c => c.isTrigger), moving = colliders.FindAll(c => !c.isTrigger && c.Body() != null);
             foreach (GameObject g in GameObject.s_all.ToArray())
             {
                 Rigidbody body = g.m_active ? g.rigidbody : null;
                 if (body) body.Step(dt);
             }
             var inside = new HashSet<KeyValuePair<Collider, Collider>>();
-            foreach (Collider trigger in Colliders())
+            foreach (Collider trigger in triggers)
             {
                 Vector3 tmin, tmax;
-                if (!trigger.isTrigger || !trigger.Bounds(out tmin, out tmax)) continue;
-                foreach (Collider other in colliders)
+                if (!trigger.Bounds(out tmin, out tmax)) continue;
+                foreach (Collider other in moving)
                 {
                     Vector3 min, max;
-                    if (other.isTrigger || !other.Bounds(out min, out max)) continue;
+                    if (!other.Bounds(out min, out max)) continue;
                     if (min.x > tmax.x || max.x < tmin.x || min.y > tmax.y || max.y < tmin.y || min.z > tmax.z || max.z < tmin.z) continue;
                     var pair = new KeyValuePair<Collider, Collider>(trigger, other);
                     inside.Add(pair);
