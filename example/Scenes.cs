@@ -251,6 +251,9 @@ namespace Example
             return audio;
         }
 
+        // The gearbox of every car: its ratios and the rpm at which each gear shifts up.
+        static readonly float[] s_gearRatios = { 9f, 6.5f, 5f, 4f, 3.3f }, s_shiftUp = { 5000f, 5000f, 5000f, 5000f, 6000f };
+
         // A body on four wheels of 0.35 m, 2.6 m apart, with its sound, ready for a car script.
         static GameObject Body(string name, WheelCollider[] wheels)
         {
@@ -282,8 +285,8 @@ namespace Example
             drive.FrontRightWheel = wheels[1];
             drive.BackLeftWheel = wheels[2];
             drive.BackRightWheel = wheels[3];
-            drive.GearRatio = new[] { 9f, 6.5f, 5f, 4f, 3.3f };
-            drive.EngineRPMShiftUp = new[] { 5000f, 5000f, 5000f, 5000f, 6000f };
+            drive.GearRatio = s_gearRatios;
+            drive.EngineRPMShiftUp = s_shiftUp;
             drive.caraudioPrefab = s_carAudio;
             car.AddComponent<VehicleControlIA>();
             car.AddComponent<VehicleControlKeyboard>();
@@ -310,8 +313,8 @@ namespace Example
             drive.FrontRightWheel = wheels[1];
             drive.BackLeftWheel = wheels[2];
             drive.BackRightWheel = wheels[3];
-            drive.GearRatio = new[] { 9f, 6.5f, 5f, 4f, 3.3f };
-            drive.EngineRPMShiftUp = new[] { 5000f, 5000f, 5000f, 5000f, 6000f };
+            drive.GearRatio = s_gearRatios;
+            drive.EngineRPMShiftUp = s_shiftUp;
             drive.caraudioPrefab = s_oldCarAudio;
 
             var logic = Make("Logic").AddComponent<Logic>();
