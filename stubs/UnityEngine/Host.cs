@@ -13,7 +13,7 @@ namespace UnityEngine
         // What the last OnGUI pass drew, a line a control.
         public static List<string> screen { get; private set; } = new List<string>();
 
-        // A new start of the engine: no objects, scenes, time, input or pending GUI actions.
+        // A new start of the engine: no objects, scenes, time, input, connections or pending GUI actions.
         public static void Reset()
         {
             foreach (GameObject g in GameObject.s_all.ToArray()) Object.DestroyNow(g);
@@ -28,6 +28,7 @@ namespace UnityEngine
             Input.s_horizontal = Input.s_vertical = 0;
             GUI.s_click = GUI.s_typed = null;
             GUI.s_slide = 0;
+            Network.Reset();
             screen = new List<string>();
             level = null;
         }
@@ -123,11 +124,12 @@ namespace UnityEngine
             return taken;
         }
 
-        // One frame of 0.02 s: Start where due, FixedUpdate, the physics step, Update, animations, LateUpdate, the
+        // One frame of 0.02 s: what the network brought, Start where due, FixedUpdate, the physics step, Update, animations, LateUpdate, the
         // OnGUI pass (a key pressed this frame is its KeyDown event) and the GUI texts, then destruction and a
         // level load that are due.
         public static void Frame()
         {
+            Network.Receive();
             Input.MoveAxes();
             foreach (MonoBehaviour s in Live()) Ready(s);
             Run("FixedUpdate");
