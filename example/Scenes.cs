@@ -70,7 +70,7 @@ namespace Example
             master.m_track_vignettes = new[] { Art("vignette-Track01"), Art("vignette-Track02"), Art("vignette-Track03"), Art("vignette-Track04") };
             game.AddComponent<InputManager>();
             game.AddComponent<IAManagement>();
-            game.AddComponent<ConnectGUI>();
+            game.AddComponent<ConnectGUI>().hostingIP = "127.0.0.1";
             game.AddComponent<NetworkChatGUI>();
             game.AddComponent<GameplayEvents>();
             Host.Prefab(game);
@@ -133,7 +133,8 @@ namespace Example
             loader.m_press_start = pressStart.transform;
         }
 
-        // The game menu: main buttons, track selection and the network game options.
+        // The game menu: main buttons, track selection and the network game options, whose view sends in the
+        // players' group 1 as the scripts' other menu views do.
         static void MenuGame()
         {
             var gui = Make("GUI");
@@ -152,7 +153,7 @@ namespace Example
             Element("GUISelectTrackGo", select, "Go", new Rect(450, 450, 100, 40));
             Element("GUISelectTrackBack", select, "Back", new Rect(250, 450, 100, 40));
             var control = Make("NetworkGameControl");
-            control.AddComponent<NetworkView>();
+            control.AddComponent<NetworkView>().group = 1;
             control.AddComponent<NetworkGameControl>();
         }
 

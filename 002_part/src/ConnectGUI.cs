@@ -49,7 +49,7 @@ public class ConnectGUI : MonoBehaviour {
 
 	string hostingIP_hamachi = "203.0.113.10";
 	string hostingIP_internet = "203.0.113.20";
-	string hostingIP = "203.0.113.20";
+	public string hostingIP = "203.0.113.20";
 
 	// GUI hides/show
 	bool bShowGUI = false;
