@@ -339,7 +339,7 @@ namespace UnityEngine
                     break;
                 case "rpc":
                     var mode = (RPCMode)int.Parse(f[1]);
-                    if (s_type == NetworkPeerType.Server && mode != RPCMode.Server)
+                    if (s_type == NetworkPeerType.Server)
                     {
                         foreach (Link other in s_links) if (other != link) other.Write(f);
                         if (mode == RPCMode.AllBuffered || mode == RPCMode.OthersBuffered) s_buffered.Add(f);
@@ -370,8 +370,7 @@ namespace UnityEngine
         internal static void Send(NetworkView view, string name, RPCMode mode, object[] args)
         {
             if (s_type != NetworkPeerType.Server && s_type != NetworkPeerType.Client) return;
-            bool here = mode == RPCMode.All || mode == RPCMode.AllBuffered || (mode == RPCMode.Server && isServer);
-            if (!s_silentGroups.Contains(view.group) && !(mode == RPCMode.Server && isServer))
+            if (!s_silentGroups.Contains(view.group))
             {
                 var f = new List<string> { "rpc", ((int)mode).ToString(), Key(view), name };
                 foreach (object a in args) f.Add(Encode(a));
@@ -379,7 +378,7 @@ namespace UnityEngine
                 foreach (Link l in s_links) l.Write(line);
                 if (isServer && (mode == RPCMode.AllBuffered || mode == RPCMode.OthersBuffered)) s_buffered.Add(line);
             }
-            if (here) Call(view, name, args);
+            if (mode == RPCMode.All || mode == RPCMode.AllBuffered) Call(view, name, args);
         }
 
         // A scene view is known by its object's path, an allocated one by its id.
