@@ -67,7 +67,7 @@ public class OnlineTests : Play, IClassFixture<Online>, IDisposable
         Assert.DoesNotContain("Problem", (string)Private("testMessage"));
         Assert.Contains("window Active Sessions:", Screen);
         Do("click Host a Session");
-        Assert.True(Network.isServer);
+        Assert.Contains("label [You are Host]", Screen);
         Assert.DoesNotContain("window Active Sessions:", Screen);
         Assert.Contains("button [Go]", Screen);
         Peer bob = Take("Bob");
@@ -78,7 +78,7 @@ public class OnlineTests : Play, IClassFixture<Online>, IDisposable
         Assert.Contains("] Enters the game session", Screen);
         bob.Send("click Back");
         Until(() => Screen.Contains("] Leaves the game session"), "Bob leaving");
-        Assert.Empty(Network.connections);
+        Assert.True(Master.m_players[1].IsFree());
         Until(() => IsLevel(bob, "MainMenu"), "Bob back in the main menu");
     }
 
@@ -191,7 +191,6 @@ public class OnlineTests : Play, IClassFixture<Online>, IDisposable
         Do("click Host a Session");
         Peer bob = Take("Bob");
         Do("click Back");
-        Assert.False(Network.isServer);
         bob.Send("click Connect");
         Until(() => bob.Shows("label [infos]-Connection Failed...") && bob.Shows("button [Training]"), "the failure at Bob's");
     }

@@ -89,14 +89,14 @@ namespace UnityEngine
         internal class Link
         {
             internal readonly TcpClient client;
-            internal readonly StreamReader reader;
+            readonly StreamReader m_reader;
             readonly StreamWriter m_writer;
             internal NetworkPlayer player;
 
             internal Link(TcpClient client)
             {
                 this.client = client;
-                reader = new StreamReader(client.GetStream(), Encoding.UTF8);
+                m_reader = new StreamReader(client.GetStream(), Encoding.UTF8);
                 m_writer = new StreamWriter(client.GetStream(), new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\n" };
             }
 
@@ -115,7 +115,7 @@ namespace UnityEngine
 
             internal string[] Read()
             {
-                string line = reader.ReadLine();
+                string line = m_reader.ReadLine();
                 return line == null ? null : Fields(line);
             }
 
