@@ -125,7 +125,7 @@ public class OnlineTests : Play, IClassFixture<Online>, IDisposable
         Assert.False(Car(1).networkView.isMine);
         Assert.True(Master.m_players[1].m_bnetworked);
 
-        bob.Send("wait 60");
+        bob.Send("wait 80");
         Do(s_lap);
         Until(() => bob.Ask("show /PLAYER0").Contains("position=" + Car(0).position), "Alice's car at its place at Bob's");
         Until(() => Screen.Contains("window Overall Rankings:") && bob.Shows("window Overall Rankings:"), "the rankings");
