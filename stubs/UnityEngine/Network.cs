@@ -86,7 +86,7 @@ namespace UnityEngine
     public static class Network
     {
         // A connection to one peer: lines are written at once and read on the peer's own thread.
-        internal class Link
+        internal class Link : IDisposable
         {
             internal readonly TcpClient client;
             readonly StreamReader m_reader;
@@ -137,7 +137,7 @@ namespace UnityEngine
                 }) { IsBackground = true }.Start();
             }
 
-            internal void Close() { client.Close(); }
+            public void Dispose() { client.Close(); }
         }
 
         public static NetworkLogLevel logLevel { get; set; }
@@ -183,7 +183,7 @@ namespace UnityEngine
         {
             if (s_listener != null) s_listener.Stop();
             s_listener = null;
-            foreach (Link l in s_links) l.Close();
+            foreach (Link l in s_links) l.Dispose();
             s_links.Clear();
             s_buffered.Clear();
             s_type = NetworkPeerType.Disconnected;
@@ -282,9 +282,8 @@ namespace UnityEngine
             return Connect(() =>
             {
                 string[] address;
-                using (TcpClient client = Link.Open(facilitator, port).client)
+                using (Link asked = Link.Open(facilitator, port))
                 {
-                    var asked = new Link(client);
                     asked.Write("where", guid);
                     address = asked.Read();
                 }
@@ -305,7 +304,7 @@ namespace UnityEngine
                 {
                     Link link = open();
                     link.Write("hello", s_guid);
-                    inbox.Enqueue(() => { if (s_type == NetworkPeerType.Connecting) s_links.Add(link); else link.Close(); });
+                    inbox.Enqueue(() => { if (s_type == NetworkPeerType.Connecting) s_links.Add(link); else link.Dispose(); });
                     link.Listen(inbox, Received, Left);
                 }
                 catch (Exception e) when (e is SocketException || e is IOException || e is AggregateException || e is ArgumentException || e is FormatException)
@@ -490,9 +489,8 @@ namespace UnityEngine
                 ConnectionTesterStatus status = ConnectionTesterStatus.Error;
                 try
                 {
-                    using (TcpClient client = Link.Open(address, port).client)
+                    using (Link tester = Link.Open(address, port))
                     {
-                        var tester = new Link(client);
                         tester.Write("test");
                         if (tester.Read() != null)
                             status = HavePublicAddress() ? ConnectionTesterStatus.PublicIPIsConnectable : ConnectionTesterStatus.PrivateIPHasNATPunchThrough;
@@ -571,7 +569,7 @@ namespace UnityEngine
 
         public static void UnregisterHost()
         {
-            if (s_registration != null) s_registration.Close();
+            if (s_registration != null) s_registration.Dispose();
             s_registration = null;
         }
 
@@ -585,9 +583,8 @@ namespace UnityEngine
             {
                 try
                 {
-                    using (TcpClient client = Network.Link.Open(address, masterPort).client)
+                    using (Network.Link master = Network.Link.Open(address, masterPort))
                     {
-                        var master = new Network.Link(client);
                         master.Write("list", gameTypeName);
                         var hosts = new List<HostData>();
                         for (string[] f; (f = master.Read()) != null && f.Length >= 8;)
