@@ -1,4 +1,4 @@
-// The commands the example reads, one a line: wait, key, hold, click, type, slide, screen, show, send, quit.
+// The commands the example reads, one a line: wait, key, hold, click, type, slide, screen, show, set, send, quit.
 using System;
 using System.Collections;
 using System.Diagnostics;
@@ -17,7 +17,7 @@ namespace Example
         public bool Run(string line)
         {
             try { return Execute(line); }
-            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentOutOfRangeException)
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException || e is InvalidCastException)
             {
                 Console.WriteLine("cannot read: " + line);
                 return true;
@@ -67,6 +67,10 @@ namespace Example
                     foreach (string drawn in Host.screen) Console.WriteLine(drawn);
                     break;
                 case "show": Show(rest); break;
+                case "set":
+                    Set(rest);
+                    Host.Frame();
+                    break;
                 case "send":
                     string[] call = rest.Split(new[] { ' ' }, 3);
                     GameObject target = GameObject.Find(call[0]);
@@ -76,7 +80,7 @@ namespace Example
                     Host.Frame();
                     break;
                 default:
-                    Console.WriteLine("commands: wait SECONDS | key NAME | hold NAME[+NAME] SECONDS | click TEXT | type TEXT | slide N VALUE | screen | show /PATH | send OBJECT METHOD ARG | quit");
+                    Console.WriteLine("commands: wait SECONDS | key NAME | hold NAME[+NAME] SECONDS | click TEXT | type TEXT | slide N VALUE | screen | show /PATH | set /PATH SCRIPT.FIELD VALUE | send OBJECT METHOD ARG | quit");
                     break;
             }
             return true;
@@ -112,12 +116,33 @@ namespace Example
                 Console.WriteLine("no object " + path);
                 return;
             }
-            Console.WriteLine(path + " active=" + g.active + " position=" + g.transform.position + " rotation=" + g.transform.eulerAngles);
+            Console.WriteLine(path + " active=" + g.active + " position=" + g.transform.position + " rotation=" + g.transform.eulerAngles +
+                (g.rigidbody ? " velocity=" + g.rigidbody.velocity : ""));
             foreach (MonoBehaviour script in Host.Scripts(g))
             {
                 Console.WriteLine("  " + script.GetType().Name + (script.enabled ? "" : " (disabled)"));
                 foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
                     Console.WriteLine("    " + f.Name + " = " + Format(f.GetValue(script)));
+            }
+        }
+
+        // A public field of a script on the object set as the engine's inspector does while the game runs: a number,
+        // true/false or an enum name. The path may hold spaces; the last two words are SCRIPT.FIELD and VALUE.
+        static void Set(string text)
+        {
+            string[] words = text.Split(' ');
+            string path = string.Join(" ", words, 0, words.Length - 2), value = words[words.Length - 1];
+            string[] member = words[words.Length - 2].Split('.');
+            GameObject g = Host.Find(path);
+            MonoBehaviour script = g ? Host.Scripts(g).Find(s => s.GetType().Name == member[0]) : null;
+            FieldInfo f = script ? script.GetType().GetField(member[1], BindingFlags.Instance | BindingFlags.Public) : null;
+            if (!g) Console.WriteLine("no object " + path);
+            else if (!script) Console.WriteLine("no script " + member[0] + " on " + path);
+            else if (f == null) Console.WriteLine("no field " + member[1] + " in " + member[0]);
+            else
+            {
+                f.SetValue(script, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, value) : Convert.ChangeType(value, f.FieldType, CultureInfo.InvariantCulture));
+                Console.WriteLine(path + " " + member[0] + "." + member[1] + " = " + Format(f.GetValue(script)));
             }
         }
 
