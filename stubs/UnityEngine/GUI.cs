@@ -54,7 +54,11 @@ namespace UnityEngine
         internal static string s_click, s_typed;
         internal static int s_slide, s_sliders;
         internal static float s_slideValue;
+        // The corners of the groups begun and not yet ended, in screen space: rects inside are drawn from there.
+        internal static readonly Stack<Vector2> s_groups = new Stack<Vector2>();
+        static Vector2 Corner { get { return s_groups.Count > 0 ? s_groups.Peek() : Vector2.zero; } }
         static Matrix4x4 s_matrix = Matrix4x4.identity;
+        static Rect s_label;
 
         public delegate void WindowFunction(int id);
         public static GUISkin skin { get; set; } = new GUISkin();
@@ -62,13 +66,7 @@ namespace UnityEngine
         // Setting the matrix ends the rotation in force.
         public static Matrix4x4 matrix { get { return s_matrix; } set { s_matrix = value; s_rotation = 0; } }
 
-        // A label drawn again right after itself (a drop shadow) is written once.
-        internal static void Draw(string line)
-        {
-            bool label = line.StartsWith("label ");
-            line = s_indent + line;
-            if (!(label && s_drawn.Count > 0 && s_drawn[s_drawn.Count - 1] == line)) s_drawn.Add(line);
-        }
+        internal static void Draw(string line) { s_drawn.Add(s_indent + line); }
 
         internal static bool Clicked(string text)
         {
@@ -97,8 +95,14 @@ namespace UnityEngine
             return selected;
         }
 
-        public static void Label(Rect position, string text) { Draw("label " + text); }
-        public static void Label(Rect position, string text, GUIStyle style) { Draw("label " + text); }
+        // A label drawn again right after itself at another place (a drop shadow) is written once.
+        public static void Label(Rect position, string text)
+        {
+            bool shadow = s_drawn.Count > 0 && s_drawn[s_drawn.Count - 1] == s_indent + "label " + text && !position.Equals(s_label);
+            s_label = position;
+            if (!shadow) Draw("label " + text);
+        }
+        public static void Label(Rect position, string text, GUIStyle style) { Label(position, text); }
         public static void Box(Rect position, string text) { Draw("box " + text); }
         public static bool Button(Rect position, string text)
         {
@@ -125,11 +129,11 @@ namespace UnityEngine
         }
         public static void DrawTexture(Rect position, Texture image)
         {
-            Draw("texture " + (image ? image.name : "") + " (" + position.x + ", " + position.y + ", " + position.width + ", " + position.height + ")" +
+            Draw("texture " + (image ? image.name : "") + " (" + (Corner.x + position.x) + ", " + (Corner.y + position.y) + ", " + position.width + ", " + position.height + ")" +
                 (s_rotation != 0 ? " rotated " + s_rotation.ToString("0.#") : ""));
         }
-        public static void BeginGroup(Rect position) { }
-        public static void EndGroup() { }
+        public static void BeginGroup(Rect position) { s_groups.Push(Corner + new Vector2(position.x, position.y)); }
+        public static void EndGroup() { s_groups.Pop(); }
         public static void DragWindow() { }
         public static void DragWindow(Rect position) { }
         public static void SetNextControlName(string name) { }

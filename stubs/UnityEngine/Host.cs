@@ -155,6 +155,7 @@ namespace UnityEngine
                 {
                     GUI.s_rotation = 0;
                     GUI.s_indent = "";
+                    GUI.s_groups.Clear();
                     Ready(s);
                     s.Call("OnGUI");
                 }
