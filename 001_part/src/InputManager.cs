@@ -24,9 +24,13 @@ public class InputManager : MonoBehaviour
     public bool m_bshowDebugPanel = false;
     private List<Action> m_actions = new List<Action>();
 
+    // An action already held under that name and axis is given back, so the list keeps one of each.
     public Action AddAction(string name_in, string axis_in)
     {
-        Action action = new Action();
+        Action action = m_actions.Find(a => a.m_name == name_in && a.m_axis == axis_in);
+        if (action != null)
+            return action;
+        action = new Action();
         action.m_name = name_in;
         action.m_axis = axis_in;
         m_actions.Add(action);
