@@ -181,11 +181,11 @@ namespace Example
             return center + new Vector3(-(float)System.Math.Cos(turn), 0, (float)System.Math.Sin(turn)) * k_radius;
         }
 
-        static Path Points(string name, GameObject parent, Vector3[] places, float[] headings, float maxspeed)
+        static Path Points(string name, GameObject parent, Vector3[] places, float[] headings, float[] maxspeeds)
         {
             var path = Make(name, parent).AddComponent<Path>();
             for (int i = 0; i < places.Length; i++)
-                At(i.ToString(), path.gameObject, places[i], headings[i]).AddComponent<PathPoint>().m_maxspeed = maxspeed;
+                At(i.ToString(), path.gameObject, places[i], headings[i]).AddComponent<PathPoint>().m_maxspeed = maxspeeds[i];
             return path;
         }
 
@@ -197,12 +197,18 @@ namespace Example
             var ia = Make("IA");
             var grid = new Vector3[8];
             for (int i = 0; i < 8; i++) grid[i] = new Vector3(i % 2 == 0 ? -3 : 3, 0.35f, 36 - i / 2 * 8);
-            Points("spawnpoints", ia, grid, new float[8], 0);
+            Points("spawnpoints", ia, grid, new float[8], new float[8]);
+            // The racing line: 120 km/h on the straights (above the cars' top speed), 60 on the half circles.
             int count = (int)(s_lap / 20);
             var line = new Vector3[count];
             var headings = new float[count];
-            for (int i = 0; i < count; i++) line[i] = Along(10 + i * s_lap / count, out headings[i]);
-            Points("optimal", ia, line, headings, 120);
+            var maxspeeds = new float[count];
+            for (int i = 0; i < count; i++)
+            {
+                line[i] = Along(10 + i * s_lap / count, out headings[i]);
+                maxspeeds[i] = headings[i] % 180 == 0 ? 120 : 60;
+            }
+            Points("optimal", ia, line, headings, maxspeeds);
 
             var triggers = Make("RaceTriggers");
             float[] checkpoints = { k_straight / 2, k_straight + s_half / 2, 1.5f * k_straight + s_half, s_lap };
@@ -324,8 +330,11 @@ namespace Example
             var gauge = Make("Gauge").AddComponent<compteur>();
             gauge.BGImage = Art("gauge", 64);
             gauge.AiguilleImage = Art("needle", 64);
-            At("Crate", null, new Vector3(-30, 0.5f, 0)).AddComponent<Rigidbody>().gameObject.AddComponent<CarStabilizer>();
-            At("Capsule", null, new Vector3(-30, 1, 10)).AddComponent<Rigidbody>().gameObject.AddComponent<capsulecontrol>();
+            // The capsule, pushed by Space, slows by its drag until the stabilizer stops it.
+            var capsule = At("Capsule", null, new Vector3(-30, 1, 10)).AddComponent<Rigidbody>();
+            capsule.drag = 1;
+            capsule.gameObject.AddComponent<capsulecontrol>();
+            capsule.gameObject.AddComponent<CarStabilizer>();
             var water = At("Water", null, new Vector3(-40, 0, 0)).AddComponent<Animation>();
             Make("Box0", water.gameObject);
             Make("Box1", water.gameObject);
