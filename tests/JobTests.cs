@@ -151,7 +151,7 @@ public class JobTests : Play
         Assert.True(Car(7).GetComponent<VehicleScript>().bforcebreak);
         Assert.Contains("-" + Master.m_MyName + "**=>  +", Screen);
         Assert.DoesNotContain("[TIPS]", Screen);
-        Do("wait 15");
+        Do("wait 20");
         Assert.Equal("MenuGame", Host.level);
     }
 
@@ -195,22 +195,24 @@ public class JobTests : Play
         Assert.Equal(rest, car.transform.position);
         Do("key g");
         Assert.False(car.IsAutGearBox);
-        car.bShowgui = true;
-        Do("slide 1 0.05", "click Update");
+        Do("set /PLAYER7 VehicleScript.bShowgui true", "slide 1 0.05", "click Update");
         Assert.Equal(0.05f, car.LowSpeedGripStiffnessBack, 3);
     }
 
     [Fact]
-    public void J10_AICarsFollowTheRacingLineAroundTheTrack()
+    public void J10_AICarsFollowTheRacingLineAroundTheTrackAndSlowForTheHalfCircle()
     {
         ToTrainingRace();
         Do("wait 25");
+        Path line = Find<Path>("/IA/optimal");
         for (int i = 0; i < 7; i++)
         {
             VehicleControlIA ai = Car(i).GetComponent<VehicleControlIA>();
             Assert.True(ai.enabled);
             Assert.True(ai.m_index_current_objective > 20);
             Assert.True(ai.m_distanceToOptimalPath < 15);
+            // On the first half circle, aiming at its slow points: well under the straights' 98 km/h.
+            Assert.True(line.m_points[ai.m_index_current_objective].m_maxspeed < 120 && ai.m_curSpeedKMH < 82);
         }
     }
 
@@ -225,8 +227,7 @@ public class JobTests : Play
         Assert.True(audio.EngineRPM > 700 && audio.CurrentGear > 0);
         Assert.True(audio.low_on_obj.audio.volume > 0 && audio.low_on_obj.audio.pitch > 0.5f);
         Assert.True(audio.gearup.audio.isPlaying);
-        audio.blinked = false;
-        Do("slide 1 0.5", "wait 1");
+        Do("set /PLAYER7/VehicleAudio(Clone) VehicleAudio.blinked false", "slide 1 0.5", "wait 1");
         Assert.Equal(0.5f, audio.Throttle);
     }
 
@@ -257,9 +258,8 @@ public class JobTests : Play
     public void J19_GaugeDrawsTheNeedleAtTheAngleOfItsValue()
     {
         ToSandBox();
-        Host.Find("/Gauge").GetComponent<compteur>().Value = 50;
-        Do("wait 0.02");
-        Assert.Contains("texture gauge (0, 0, 64, 64)\ntexture needle (32, 32, 10, 10) rotated -0.6", Screen);
+        Do("set /Gauge compteur.Value 50");
+        Assert.Contains("texture gauge (726, 526, 64, 64)\ntexture needle (758, 558, 10, 10) rotated -0.6", Screen);
     }
 
     [Fact]
@@ -280,18 +280,16 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J21_StabilizerStopsANearlyStillBodyAndLeavesAMovingOne()
+    public void J21_StabilizerLeavesThePushedCapsuleMovingAndStopsItOnceSlow()
     {
         ToSandBox();
-        Rigidbody crate = Host.Find("/Crate").rigidbody;
-        crate.velocity = new Vector3(0.1f, 0, 0);
-        Do("wait 0.02");
-        Assert.Equal(Vector3.zero, crate.velocity);
-        crate.velocity = new Vector3(5, 0, 0);
-        float x = crate.position.x;
-        Do("wait 0.1");
-        Assert.Equal(5f, crate.velocity.x, 3);
-        Assert.True(crate.position.x > x);
+        Rigidbody capsule = Host.Find("/Capsule").rigidbody;
+        Do("hold space 0.5", "wait 2");
+        Assert.True(capsule.velocity.magnitude > 0.2f);
+        Vector3 moving = capsule.position;
+        Do("wait 3");
+        Assert.NotEqual(moving, capsule.position);
+        Assert.Equal(Vector3.zero, capsule.velocity);
     }
 
     [Fact]

@@ -217,6 +217,15 @@ public class DriverRuleTests : Play
     }
 
     [Fact]
+    public void AnActionIsKeptOnceForEachNameAndAxisSoThrottleAndHandbrakeStayApart()
+    {
+        var input = new GameObject("Input").AddComponent<InputManager>();
+        InputManager.Action throttle = input.AddAction("Accelerate", "Vertical");
+        Assert.Same(throttle, input.AddAction("Accelerate", "Vertical"));
+        Assert.NotSame(throttle, input.AddAction("Accelerate", string.Empty));
+    }
+
+    [Fact]
     public void AvoidanceUnitPassesASlowerCarBesideItAndWaitsAfterAnAbort()
     {
         Host.Reset();
@@ -319,10 +328,10 @@ public class CameraAndDashboardRuleTests : Play
         compteur gauge = Host.Find("/Gauge").GetComponent<compteur>();
         gauge.Value = -20;
         Do("wait 0.02");
-        Assert.Contains("texture needle (32, 32, 10, 10) rotated -125.2", Screen);
+        Assert.Contains("texture needle (758, 558, 10, 10) rotated -125.2", Screen);
         gauge.Value = 150;
         Do("wait 0.02");
-        Assert.Contains("texture needle (32, 32, 10, 10) rotated 123.9", Screen);
+        Assert.Contains("texture needle (758, 558, 10, 10) rotated 123.9", Screen);
     }
 
     [Fact]
