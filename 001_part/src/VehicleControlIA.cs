@@ -90,6 +90,7 @@ public class VehicleControlIA : MonoBehaviour
 
 		if(m_isStuck)
 		{
+			_ComputeCarState();
 			executeRearMovement();
             m_current_vehicle.SetInput( m_VerticalAxis, m_HorizontalAxis, m_HBrake);
 			return;
@@ -169,7 +170,7 @@ public class VehicleControlIA : MonoBehaviour
         {
             float maxAngle = 45f;
             if (m_isOvertaking) maxAngle /= 2f;
-            if (m_angle_to_current_objective < maxAngle)
+            if (Mathf.Abs(m_angle_to_current_objective) < maxAngle)
                 m_VerticalAxis = 1f;
             else
                 m_VerticalAxis = .5f;
@@ -188,7 +189,7 @@ public class VehicleControlIA : MonoBehaviour
         
 
         m_HBrake = 0;
-        if (current_speed > 5&& m_angle_to_current_objective> 45f)
+        if (current_speed > 5&& Mathf.Abs(m_angle_to_current_objective)> 45f)
         {
             m_HBrake = 1;
             m_VerticalAxis -= .5f;
@@ -290,8 +291,8 @@ public class VehicleControlIA : MonoBehaviour
                     {
                         m_isOvertaking = true;
                         m_avoidanceUnit.Init(ia_event.m_object, ia_event.m_direction);
+                        break;
                     }
-                    break;
                 }
             }
             
@@ -417,8 +418,11 @@ public class VehicleControlIA : MonoBehaviour
                 m_isStuck = true;
             }
         }
+        else
+            m_stuckTime = 0;
 
-        m_HorizontalAxis = m_angle_to_current_objective / m_current_vehicle.MaxSteerAngle;
+        if (!m_LeftAvoidance && !m_RightAvoidance)
+            m_HorizontalAxis = m_angle_to_current_objective / m_current_vehicle.MaxSteerAngle;
         m_HorizontalAxis = Mathf.Clamp(m_HorizontalAxis, -1f, 1f);
         m_current_vehicle.SetInput(m_VerticalAxis, m_HorizontalAxis, m_HBrake);
     }
