@@ -88,15 +88,15 @@ namespace Example
             var target = Make("Target");
             var logo = Element("Logo", null, "", new Rect(300, 200, 200, 100), Art("logo")).gameObject;
             logo.active = false;
-            var title = Element("Title", null, "", new Rect(300, 320, 200, 50), Art("title")).gameObject;
-            title.active = false;
+            var title = Element("Title", null, "", new Rect(300, 320, 200, 50), Art("title"));
+            title.enabled = false; // the cine steps enable and disable the component, not the object
             var boot = Make("BootDemo").AddComponent<BootDemo>();
             boot.m_target = target.transform;
 
             CineAction next = Cine("Cine6", CineAction.Action.e_LoadLevel, 0, null, null, "MainMenu");
             next = Cine("Cine5", CineAction.Action.e_DesActivate, 1, next, logo);
-            next = Cine("Cine4", CineAction.Action.e_DesactivateComponent, 1, next, title, "guitexture");
-            next = Cine("Cine3", CineAction.Action.e_ActivateComponent, 2, next, title, "guitexture");
+            next = Cine("Cine4", CineAction.Action.e_DesactivateComponent, 1, next, title.gameObject, "guitexture");
+            next = Cine("Cine3", CineAction.Action.e_ActivateComponent, 2, next, title.gameObject, "guitexture");
             next = Cine("Cine2", CineAction.Action.e_SendMessageTo, 3, next, boot.gameObject, "BootDemo", "BloomADonf");
             next = Cine("Cine1", CineAction.Action.e_Activate, 1, next, logo);
             boot.m_cine1 = next.transform;
@@ -259,7 +259,7 @@ namespace Example
         }
 
         // The gearbox of every car: its ratios and the rpm at which each gear shifts up.
-        static readonly float[] s_gearRatios = { 9f, 6.5f, 5f, 4f, 3.3f }, s_shiftUp = { 5000f, 5000f, 5000f, 5000f, 6000f };
+        static readonly float[] s_gearRatios = { 9f, 6.5f, 5f, 4f, 3.3f }, s_shiftUp = { 2500f, 2500f, 2500f, 2500f, 3000f };
 
         // A body on four wheels of 0.35 m, 2.6 m apart, with its sound, ready for a car script.
         static GameObject Body(string name, WheelCollider[] wheels)

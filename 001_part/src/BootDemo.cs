@@ -49,11 +49,11 @@ public class BootDemo : MonoBehaviour
             if (flare)
             {
                 float alpha = Time.time - m_time_startbloom;
-                if (alpha >= m_time_startbloom + m_bloom_duration)
+                if (alpha >= m_bloom_duration)
                 {
-                    alpha = m_time_startbloom + m_bloom_duration;
+                    alpha = m_bloom_duration;
                 }
-                flare.bloomIntensity = Mathf.Lerp(0.8f, 200.0f, alpha / (m_time_startbloom + m_bloom_duration));
+                flare.bloomIntensity = Mathf.Lerp(0.8f, 200.0f, alpha / m_bloom_duration);
             }
         }
     }

@@ -69,9 +69,9 @@ public class CineAction : MonoBehaviour
 				{
 					// Components are looked up by type name from m_arguments, and names that match
 					// nothing are skipped.
-					Component mb = m_targets[i].GetComponent(m_arguments[j] );
+					Behaviour mb = m_targets[i].GetComponent(m_arguments[j] ) as Behaviour;
 					if( mb )
-						mb.active = true;
+						mb.enabled = true;
 				}
 			}
         }		
@@ -82,9 +82,9 @@ public class CineAction : MonoBehaviour
 			{
 				for ( int j=0; j < m_arguments.Length; j++)
 				{
-					Component mb = m_targets[i].GetComponent(m_arguments[j] );
+					Behaviour mb = m_targets[i].GetComponent(m_arguments[j] ) as Behaviour;
 					if( mb )
-						mb.active = false;
+						mb.enabled = false;
 				}
 			}
         }		
