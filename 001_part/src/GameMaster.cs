@@ -244,7 +244,7 @@ public class GameMaster : MonoBehaviour {
 				}
 				
 				//set new player name...
-				m_players[ idx ].m_name = Network.player.guid.ToString();
+				m_players[ idx ].m_name = player.guid.ToString();
 				
 				networkView.RPC( "WelcomePlayer" , RPCMode.AllBuffered , idx, player.guid , (int)m_gamemaster_state , m_current_track );
 

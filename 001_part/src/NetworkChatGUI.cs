@@ -139,7 +139,7 @@ public class NetworkChatGUI : MonoBehaviour
 		if( bpressedEnter && m_messageToSend.Length > 0)
 		{
 			GameMaster gm = transform.Find("/Game").GetComponent<GameMaster>();
-			networkView.RPC ("SendChatMessage", RPCMode.Others, gm.m_MyName, m_messageToSend);
+			networkView.RPC ("SendChatMessage", RPCMode.All, gm.m_MyName, m_messageToSend);
 			m_messageToSend = string.Empty;
 		}
 		

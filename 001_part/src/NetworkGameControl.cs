@@ -23,6 +23,7 @@ public class NetworkGameControl : MonoBehaviour
 		if( transform.Find("/Game") == null)
 		{
 			Application.LoadLevel( "MainMenu" );
+			return;
 		}
 		m_GM = GameObject.Find("/Game").GetComponent<GameMaster>();
 		m_scrollPosition = new Vector2();
@@ -93,9 +94,8 @@ public class NetworkGameControl : MonoBehaviour
 		{
 			if( GUILayout.Button("Go!"))
 			{
-				// RPCMode.Others means LaunchGame runs on the remote peers only; the host itself
-				// does not execute it here.
-				networkView.RPC ("LaunchGame", RPCMode.Others);
+				// RPCMode.All means LaunchGame runs on the remote peers and on the host itself.
+				networkView.RPC ("LaunchGame", RPCMode.All);
 			}
 		}
 		
