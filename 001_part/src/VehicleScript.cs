@@ -206,6 +206,7 @@ public class VehicleScript : MonoBehaviour
 		
 		//-------CAR MECANICS (RPM, GearBox, Acceleration...)
 		int numWheels = 0; 
+		WheelsRPM = 0;
 		if(BackLeftWheel.isGrounded)
 		{	  
 			WheelsRPM += BackLeftWheel.rpm;
@@ -217,7 +218,7 @@ public class VehicleScript : MonoBehaviour
 			numWheels++; 
 		}
 		
-		WheelsRPM = WheelsRPM/2;
+		if(numWheels > 0) WheelsRPM = WheelsRPM/numWheels;
 		EngineRPM = WheelsRPM * GearRatio[CurrentGear]; // Adjust the EngineRPM with the real speed of the wheels and the current gear ratio-
 		
 		if(EngineRPM > MaxEngineRPM) EngineRPM = MaxEngineRPM;
@@ -482,7 +483,7 @@ public class VehicleScript : MonoBehaviour
 		if(!BackLeftWheel.isGrounded)
 			LoadBackLeftWheel += 0.3f;
 		else
-			LoadBackLeftWheel -= 0.3f;
+			LoadBackLeftWheel -= 0.1f;
 		
 		if(!BackRightWheel.isGrounded)
 			LoadBackRightWheel += 0.3f;
@@ -770,6 +771,8 @@ public class VehicleScript : MonoBehaviour
 			stext += EngineTorque;
 			GUI.Label(new Rect(10,iCurY,250,20),"EngineTorque(N/m)"); 
 			stext = GUI.TextField(new Rect(250,iCurY,250,20), stext );
+			float torque;
+			if(float.TryParse(stext, out torque)) EngineTorque = torque;
 			iCurY = iCurY+20;
 			
 			GUI.Label(new Rect(10,iCurY,250,20),"----------------Sideways Frictions----------------");
