@@ -12,12 +12,16 @@ public class JobTests : Play
         Assert.True(Host.Find("/Target").transform.eulerAngles.y > 0);
         Assert.True(Host.Find("/Logo").active);
         Assert.Contains("in BloomADonf() ...", log.ToString());
+        BloomAndFlares flare = Host.Find("/Main Camera").GetComponent<BloomAndFlares>();
+        Assert.InRange(flare.bloomIntensity, 1f, 199f);
         Do("wait 3");
-        Assert.True(Host.Find("/Title").active);
-        float bloom = Host.Find("/Main Camera").GetComponent<BloomAndFlares>().bloomIntensity;
+        // The bloom ramp takes its 3 s duration, counted from BloomADonf.
+        Assert.Equal(200f, flare.bloomIntensity);
+        Assert.Contains("texture title", Screen);
         Do("wait 2");
-        Assert.False(Host.Find("/Title").active);
-        Assert.True(Host.Find("/Main Camera").GetComponent<BloomAndFlares>().bloomIntensity > bloom);
+        Assert.DoesNotContain("texture title", Screen);
+        Assert.False(Host.Find("/Title").GetComponent<guitexture>().enabled);
+        Assert.True(Host.Find("/Title").active);
         Do("wait 1");
         Assert.False(Host.Find("/Logo").active);
         Do("wait 1");

@@ -150,6 +150,7 @@ public class OnlineTests : Play, IClassFixture<Online>, IDisposable
         Assert.DoesNotContain("label Chat:", Screen);
         Do("key f1", "key return", "type hi Bob", "key return");
         Until(() => bob.Shows("label [Alice] hi Bob"), "Alice's line at Bob's");
+        Assert.Contains("label [Alice] hi Bob", Screen);
         Assert.DoesNotContain("label [Alice] \n", bob.Ask("screen"));
         bob.Send("key f1");
         Until(() => !bob.Shows("label Chat:"), "Bob's chat closed");
@@ -170,7 +171,8 @@ public class OnlineTests : Play, IClassFixture<Online>, IDisposable
         Until(() => bob.Shows("label Track:Track03"), "the track at Bob's");
         Do("click Go!");
         Until(() => IsLevel(bob, "Track03"), "Bob on Track03");
-        Assert.Equal("MenuGame", Host.level);
+        Assert.Equal("Track03", Host.level);
+        Assert.Equal(GameMaster.StartLevelMode.e_OnlineRace, Master.m_startlevel_mode);
     }
 
     [Fact]

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -15,6 +16,7 @@ public class CineActionTests
         {
             s_target = new GameObject("Target");
             BootDemo receiver = s_target.AddComponent<BootDemo>();
+            receiver.enabled = action != CineAction.Action.e_ActivateComponent;
             s_target.active = targetActive;
             step = new GameObject("Step").AddComponent<CineAction>();
             receiver.m_cine1 = step.transform;
@@ -36,12 +38,14 @@ public class CineActionTests
         Assert.True(s_target.active);
         Run(CineAction.Action.e_DesActivate, true);
         Assert.False(s_target.active);
-        Run(CineAction.Action.e_ActivateComponent, false, "NoSuchComponent", "BootDemo");
-        Assert.True(s_target.active);
+        // The component steps turn the named component on or off and leave its object as it is.
+        Run(CineAction.Action.e_ActivateComponent, true, "NoSuchComponent", "BootDemo");
+        Assert.True(s_target.GetComponent<BootDemo>().enabled);
         Run(CineAction.Action.e_DesactivateComponent, true, "NoSuchComponent");
-        Assert.True(s_target.active);
+        Assert.True(s_target.GetComponent<BootDemo>().enabled);
         Run(CineAction.Action.e_DesactivateComponent, true, "BootDemo");
-        Assert.False(s_target.active);
+        Assert.False(s_target.GetComponent<BootDemo>().enabled);
+        Assert.True(s_target.active);
         Run(CineAction.Action.e_LoadLevel, true, "Next", "Extra");
         Assert.Equal("Cine", Host.level);
         Run(CineAction.Action.e_LoadLevel, true, "Next");
@@ -190,7 +194,7 @@ public class RaceRuleTests : Play
         Do("hold up 3");
         int top = car.CurrentGear;
         Assert.True(top >= 2);
-        Do("wait 1.5");
+        Do("wait 1");
         Assert.Equal(top - 1, car.CurrentGear);
         Do("key g", "hold up 2");
         Assert.Equal(top - 1, car.CurrentGear);
@@ -258,6 +262,81 @@ public class DriverRuleTests : Play
         slow.GetComponent<VehicleScript>().CurrentVelocityKMH = 50;
         unit.Init(slow, e_direction.eLeft);
         Assert.False(unit.IsActive());
+    }
+
+    // The first AI car of a training race a few frames in, and one of its own steps run on it.
+    VehicleControlIA RacingAI()
+    {
+        ToTrainingRace();
+        Do("wait 0.1");
+        return Car(0).GetComponent<VehicleControlIA>();
+    }
+
+    static void Step(VehicleControlIA ai, string method)
+    {
+        typeof(VehicleControlIA).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(ai, null);
+    }
+
+    [Fact]
+    public void ASharpTurnToEitherSideSlowsTheAIAndPullsItsHandbrake()
+    {
+        VehicleControlIA ai = RacingAI();
+        ai.m_FrontAvoidance = ai.m_isOvertaking = false;
+        ai.m_distance_to_current_objective = 100;
+        ai.m_angle_to_current_objective = -60;
+        ai.m_current_vehicle.CurrentVelocityKMH = 3;
+        Step(ai, "_ComputeIdealSpeed");
+        Assert.Equal(0.5f, ai.m_VerticalAxis);
+        Assert.Equal(0f, ai.m_HBrake);
+        ai.m_current_vehicle.CurrentVelocityKMH = 50;
+        Step(ai, "_ComputeIdealSpeed");
+        Assert.Equal(1f, ai.m_HBrake);
+    }
+
+    [Fact]
+    public void AvoidanceSteeringReachesTheCarAndAFrontCarAfterAnotherEventStartsAnOvertake()
+    {
+        VehicleControlIA ai = RacingAI();
+        Car(0).rotation = Quaternion.identity;
+        Car(1).rigidbody.velocity = new Vector3(5, 0, 10);
+        ai.m_IA_EventList = new List<IAEvent> { new IAEvent { m_position = e_position.eFront, m_direction = e_direction.eLeft, m_distance = 3, m_object = Car(1) } };
+        ai.m_angle_to_current_objective = -20;
+        ai.m_HorizontalAxis = ai.m_HorizontalAxis_Old = 0;
+        Step(ai, "_ComputeAvoidance");
+        Step(ai, "_SetInputs");
+        Assert.True(ai.m_LeftAvoidance);
+        Assert.True(ai.m_HorizontalAxis > 0);
+
+        ai.m_current_vehicle.CurrentVelocityKMH = 80;
+        Car(2).GetComponent<VehicleScript>().CurrentVelocityKMH = 40;
+        Car(2).GetComponent<VehicleControlIA>().m_distanceToOptimalPath = 0;
+        ai.m_IA_EventList = new List<IAEvent>
+        {
+            new IAEvent { m_position = e_position.eback, m_direction = e_direction.eCenter, m_object = Car(1) },
+            new IAEvent { m_position = e_position.eFront, m_direction = e_direction.eRight, m_object = Car(2) },
+        };
+        Step(ai, "_ComputeOvertake");
+        Assert.True(ai.m_isOvertaking);
+    }
+
+    [Fact]
+    public void OnlyAnUnbrokenSlowSpellMakesTheAIStuckAndItStopsBackingOutOnceItFacesItsObjective()
+    {
+        VehicleControlIA ai = RacingAI();
+        for (int i = 0; i < 120; i++)
+        {
+            ai.m_current_vehicle.CurrentVelocityKMH = i == 60 ? 50 : 0;
+            Step(ai, "_SetInputs");
+        }
+        Assert.False(ai.m_isStuck);
+        for (int i = 0; i < 50; i++) Step(ai, "_SetInputs");
+        Assert.True(ai.m_isStuck);
+
+        Car(0).rotation *= Quaternion.Euler(0, 90, 0);
+        ai.m_currentObjectivePosition = Car(0).position + Car(0).forward * 10;
+        ai.m_current_vehicle.CurrentVelocityKMH = 20;
+        Step(ai, "Update");
+        Assert.False(ai.m_isStuck);
     }
 
     [Fact]
