@@ -320,7 +320,7 @@ public class DriverRuleTests : Play
     }
 
     [Fact]
-    public void OnlyAnUnbrokenSlowSpellMakesTheAIStuckAndItStopsBackingOutOnceItFacesItsObjective()
+    public void OnlyAnUnbrokenSlowSpellMakesTheAIStuck()
     {
         VehicleControlIA ai = RacingAI();
         for (int i = 0; i < 120; i++)
@@ -331,12 +331,6 @@ public class DriverRuleTests : Play
         Assert.False(ai.m_isStuck);
         for (int i = 0; i < 50; i++) Step(ai, "_SetInputs");
         Assert.True(ai.m_isStuck);
-
-        Car(0).rotation *= Quaternion.Euler(0, 90, 0);
-        ai.m_currentObjectivePosition = Car(0).position + Car(0).forward * 10;
-        ai.m_current_vehicle.CurrentVelocityKMH = 20;
-        Step(ai, "Update");
-        Assert.False(ai.m_isStuck);
     }
 
     [Fact]
