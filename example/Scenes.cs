@@ -232,7 +232,7 @@ namespace Example
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
             var cam = camera.AddComponent<FixedCam>();
-            cam.defaultcars = new Transform[0];
+            cam.defaultcars = new Transform[1]; // an unassigned slot
             var spots = Make("CameraSpots");
             cam.cameraspots = new Transform[4];
             for (int i = 0; i < 4; i++)

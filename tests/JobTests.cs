@@ -240,7 +240,8 @@ public class JobTests : Play
     {
         ToTrainingRace();
         FixedCam cam = Host.Find("/Main Camera").GetComponent<FixedCam>();
-        Assert.Same(Car(7), cam.cars[0]);
+        Assert.Same(Car(7), cam.cars[1]);
+        Assert.DoesNotContain("Exception:", log.ToString());
         Assert.True(Car(7).GetComponent<VehicleScript>().binputs);
         Do("wait 0.1");
         Assert.Equal(Car(7).Find("CameraCapot").position, cam.transform.position);

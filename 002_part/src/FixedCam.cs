@@ -55,8 +55,9 @@ public class FixedCam : UnityEngine.MonoBehaviour
     public virtual void  SelectNextCar (){
         // Turns off input on every car first, so only the car chosen below stays drivable.
         for (int i = (0); i < cars.length; i++)
-            Boo.Lang.Runtime.RuntimeServices.SetProperty(Boo.Lang.Runtime.RuntimeServices.Invoke(cars[i], "GetComponent", new object[] {
-                    "VehicleScript"}), "binputs", false);
+            if (!Boo.Lang.Runtime.RuntimeServices.EqualityOperator(cars[i], null))
+                Boo.Lang.Runtime.RuntimeServices.SetProperty(Boo.Lang.Runtime.RuntimeServices.Invoke(cars[i], "GetComponent", new object[] {
+                        "VehicleScript"}), "binputs", false);
         // Advances and wraps the index. `curcar` starts at 0, so with three cars the first call
         // selects index 1, and with one car it wraps back to 0.
         ++curcar;
