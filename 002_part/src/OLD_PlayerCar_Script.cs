@@ -15,10 +15,10 @@ public class OLD_PlayerCar_Script : MonoBehaviour
     public WheelCollider FrontRightWheel;
     public WheelCollider BackLeftWheel;
     public WheelCollider BackRightWheel;
-    Type MassFrontLeft = typeof(GameObject);
-    Type MassFrontRight = typeof(GameObject);
-    Type MassBackLeft = typeof(GameObject);
-    Type MassBackRight = typeof(GameObject);
+    Component MassFrontLeft;
+    Component MassFrontRight;
+    Component MassBackLeft;
+    Component MassBackRight;
     GameObject gameevents_obj;
     GameObject aero_obj;
     public GameObject caraudioPrefab;
@@ -91,12 +91,12 @@ public class OLD_PlayerCar_Script : MonoBehaviour
         CenterOfMassOffset = new Vector3(0, -1.5f, 0);
         rigid_previous_pos = Vector3.zero;
         rigid_previous_rot = Quaternion.identity;
-        MassFrontLeft = (Type)(object)GetComponent("MasseAvantGauche");
-        MassFrontRight = (Type)(object)GetComponent("MasseAvantDroite");
-        MassBackLeft = (Type)(object)GetComponent("MassArriereGauche");
-        MassBackRight = (Type)(object)GetComponent("MassArriereDroite");
+        MassFrontLeft = GetComponent("MasseAvantGauche");
+        MassFrontRight = GetComponent("MasseAvantDroite");
+        MassBackLeft = GetComponent("MassArriereGauche");
+        MassBackRight = GetComponent("MassArriereDroite");
         aero_obj = GameObject.Find("aero");
-        if (RuntimeServices.EqualityOperator(MassFrontLeft, 0) || RuntimeServices.EqualityOperator(MassFrontRight, 0) || RuntimeServices.EqualityOperator(MassBackRight, 0) || RuntimeServices.EqualityOperator(MassBackLeft, 0)) 
+        if (RuntimeServices.EqualityOperator(MassFrontLeft, null) || RuntimeServices.EqualityOperator(MassFrontRight, null) || RuntimeServices.EqualityOperator(MassBackRight, null) || RuntimeServices.EqualityOperator(MassBackLeft, null)) 
             print(RuntimeServices.op_Addition("**WARNING** One Mass has not been found !!! for Car:", this.name));
         else
             print(RuntimeServices.op_Addition("**INFO** Found Masses for Car:", this.name));
@@ -125,6 +125,7 @@ public class OLD_PlayerCar_Script : MonoBehaviour
         var drag = 0.5f * area_constant * drag_coefficient * density_air_constant * rigidbody.velocity.magnitude;
         rigidbody.drag = drag;
         int wheelon = 0;
+        WheelsRPM = 0;
         if (BackLeftWheel.isGrounded)
         {
             WheelsRPM = WheelsRPM + BackLeftWheel.rpm;
@@ -135,7 +136,7 @@ public class OLD_PlayerCar_Script : MonoBehaviour
             WheelsRPM = WheelsRPM + BackRightWheel.rpm;
             ++wheelon;
         }
-        WheelsRPM = WheelsRPM/2;
+        if (wheelon > 0) WheelsRPM = WheelsRPM/wheelon;
         EngineRPM = WheelsRPM*GearRatio[CurrentGear];
         if (!(EngineRPM <= MaxEngineRPM)) EngineRPM = MaxEngineRPM;
         if (!(EngineRPM >= MinEngineRPM)) EngineRPM = MinEngineRPM;
@@ -239,7 +240,7 @@ public class OLD_PlayerCar_Script : MonoBehaviour
                 if (prev_drift == 0 && curr_drift == 1)
                 {
                     drifttimestart = Time.time;
-                    UnityRuntimeServices.Invoke(gameevents_obj.GetComponent("GameplayEvents"), "OnDriftStart", new object[0], typeof (MonoBehaviour));
+                    if ((bool) gameevents_obj) UnityRuntimeServices.Invoke(gameevents_obj.GetComponent("GameplayEvents"), "OnDriftStart", new object[0], typeof (MonoBehaviour));
                 }
             }
             else
@@ -255,7 +256,7 @@ public class OLD_PlayerCar_Script : MonoBehaviour
         {
             driftangle = 0;
             driftspeed = 0;
-            UnityRuntimeServices.Invoke(gameevents_obj.GetComponent("GameplayEvents"), "OnDriftEnd", new object[0], typeof (MonoBehaviour));
+            if ((bool) gameevents_obj) UnityRuntimeServices.Invoke(gameevents_obj.GetComponent("GameplayEvents"), "OnDriftEnd", new object[0], typeof (MonoBehaviour));
         }
     }
 
@@ -299,7 +300,7 @@ public class OLD_PlayerCar_Script : MonoBehaviour
         if (!BackLeftWheel.isGrounded)
             LoadBackLeftWheel = LoadBackLeftWheel + 0.3f;
         else
-            LoadBackLeftWheel = LoadBackLeftWheel - 0.3f;
+            LoadBackLeftWheel = LoadBackLeftWheel - 0.1f;
         if (!BackRightWheel.isGrounded)
             LoadBackRightWheel = LoadBackRightWheel + 0.3f;
         else
@@ -328,6 +329,8 @@ public class OLD_PlayerCar_Script : MonoBehaviour
             {
                 FrontLeftWheel.brakeTorque = (float)EngineInertia * (float)GearRatio[CurrentGear] * FrontTorqueSplit;
                 FrontRightWheel.brakeTorque = (float)EngineInertia * (float)GearRatio[CurrentGear] * FrontTorqueSplit;
+                FrontLeftWheel.motorTorque = 0;
+                FrontRightWheel.motorTorque = 0;
             }
             else
             {
@@ -341,6 +344,8 @@ public class OLD_PlayerCar_Script : MonoBehaviour
             {
                 BackLeftWheel.brakeTorque = (float)EngineInertia * (float)GearRatio[CurrentGear] * BackTorqueSplit;
                 BackRightWheel.brakeTorque = (float)EngineInertia * (float)GearRatio[CurrentGear] * BackTorqueSplit;
+                BackLeftWheel.motorTorque = 0;
+                BackRightWheel.motorTorque = 0;
             }
             else
             {
@@ -353,7 +358,7 @@ public class OLD_PlayerCar_Script : MonoBehaviour
     public virtual void ManageHandBreak1()
     {
         var HandBrake = 0;
-        if (Input.GetKey(KeyCode.Space) || bforcebreak || Input.GetButtonUp("Fire1") ||Input.GetButtonUp("Fire2") || Input.GetButtonUp("Jump") )
+        if (Input.GetKey(KeyCode.Space) || bforcebreak || HBrake > 0)
             HandBrake = 1;
         if (!(HandBrake <= 0))
         {
@@ -451,7 +456,8 @@ public class OLD_PlayerCar_Script : MonoBehaviour
             strw = RuntimeServices.op_Addition(string.Empty, EngineTorque);
             GUI.Label(new Rect(10, y, 250, 20), "EngineTorque(N/m)");
             strw = GUI.TextField(new Rect(250, y, 250, 20), strw);
-            EngineTorque = UnityBuiltins.parseFloat(strw);
+            float torque;
+            if (float.TryParse(strw, out torque)) EngineTorque = torque;
 
             y = y + 20;
             GUI.Label(new Rect(10, y, 250, 20), "----------------Sideways Frictions----------------");

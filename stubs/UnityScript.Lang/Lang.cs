@@ -1,5 +1,5 @@
 // Replacement of the UnityScript runtime types the scripts call (UnityScript.Lang): the untyped Array,
-// the parse built-ins and the dynamic call, which hands on to Boo.Lang's RuntimeServices.
+// the parseInt built-in and the dynamic call, which hands on to Boo.Lang's RuntimeServices.
 using System.Collections;
 using System.Globalization;
 using Boo.Lang.Runtime;
@@ -17,31 +17,20 @@ namespace UnityScript.Lang
 
     public static class UnityBuiltins
     {
-        // Reads the leading number of the text, as the built-ins do; text with none gives 0.
-        static string Leading(string value, bool fraction)
+        // Reads the leading whole number of the text, as the built-in does; text with none gives 0.
+        static string Leading(string value)
         {
             value = (value ?? "").Trim();
             int i = 0;
             if (i < value.Length && (value[i] == '-' || value[i] == '+')) i++;
-            bool dot = !fraction;
-            while (i < value.Length && (char.IsDigit(value[i]) || (value[i] == '.' && !dot)))
-            {
-                if (value[i] == '.') dot = true;
-                i++;
-            }
+            while (i < value.Length && char.IsDigit(value[i])) i++;
             return value.Substring(0, i);
         }
 
         public static int parseInt(string value)
         {
             int result;
-            return int.TryParse(Leading(value, false), NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out result) ? result : 0;
-        }
-
-        public static float parseFloat(string value)
-        {
-            float result;
-            return float.TryParse(Leading(value, true), NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : 0f;
+            return int.TryParse(Leading(value), NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out result) ? result : 0;
         }
     }
 
