@@ -85,8 +85,8 @@ public class ConnectGUI : MonoBehaviour {
 
 		if (skinToUse) GUI.skin = skinToUse;
 
-		// The window is always laid out 100 px in from each screen edge, and MakeWindow fills it.
-		windowRect = GUILayout.Window (0, new Rect (100, 100, Screen.width - 200, Screen.height - 200), MakeWindow, "Active Sessions:");
+		// The window is laid out at the stored rect, which dragging moves, and MakeWindow fills it.
+		windowRect = GUILayout.Window (0, windowRect, MakeWindow, "Active Sessions:");
 	}
 
 	/// <summary>
@@ -205,11 +205,11 @@ public class ConnectGUI : MonoBehaviour {
 			((GameMaster)GameObject.Find("/Game").GetComponent("GameMaster")).SetOnline(true, true);
 			GameObject.Find("/GUI").SendMessage("NetworkHostingReady");
 			bShowGUI = false;
-		}
 
-		// The host registers under the type gameName, with the name "IceRacing" and the comment
-		// "track_01", which the list shows as gameName and comment.
-		MasterServer.RegisterHost (gameName, "IceRacing", "track_01");
+			// The host registers under the type gameName, with the name "IceRacing" and the comment
+			// "track_01", which the list shows as gameName and comment.
+			MasterServer.RegisterHost (gameName, "IceRacing", "track_01");
+		}
 	}
 
 	public void MakeWindow (int id) {
