@@ -227,9 +227,9 @@ public class NetworkChatGUI : MonoBehaviour
 	[RPC]
 	void SendChatMessage( string sender_name_in, string text_in )
 	{
-	    // Runs on receivers. It appends the line, sets the scroll position far past the end so the
-	    // history would show its bottom, and calls SetVisible(true), which also requests focus on
-	    // the input field.
+	    // Runs on receivers, the sender of a typed line too. It appends the line, sets the scroll
+	    // position far past the end so the history would show its bottom, and calls
+	    // SetVisible(true), which also requests focus on the input field.
 	    ChatEntry entry = new ChatEntry();
 		entry.sender = sender_name_in;
 		entry.text = text_in;
