@@ -17,10 +17,10 @@ public class FixedCam : UnityEngine.MonoBehaviour
     /// </summary>
     public UnityScript.Lang.Array cars = new UnityScript.Lang.Array();
     public UnityEngine.Transform[] defaultcars;
-    public int curcar = default(int);
+    public int curcar;
     public UnityEngine.Transform[] cameraspots;
-    public int currspotidx = default(int);
-    public bool bcameraback = default(bool);
+    public int currspotidx;
+    public bool bcameraback;
     public float distance = 10f;
     public float height = 5f;
     public float heightDamping = 2f;
@@ -36,25 +36,25 @@ public class FixedCam : UnityEngine.MonoBehaviour
     public virtual void  SelectNextCameraMode (){
         if (cameraMode == CameraMode.camera_follow) {
             cameraMode = CameraMode.camera_bumper;
-            offset = ((UnityEngine.Transform)(((UnityScript.Lang.UnityRuntimeServices.Invoke(cars[curcar], "Find", new object[] {
-                        "CameraBumper"}, typeof(UnityEngine.MonoBehaviour))))));
+            offset = (UnityEngine.Transform)UnityScript.Lang.UnityRuntimeServices.Invoke(cars[curcar], "Find", new object[] {
+                        "CameraBumper"}, typeof(UnityEngine.MonoBehaviour));
         }else if (cameraMode == CameraMode.camera_bumper) {
             cameraMode = CameraMode.camera_capot;
-            offset = ((UnityEngine.Transform)(((UnityScript.Lang.UnityRuntimeServices.Invoke(cars[curcar], "Find", new object[] {
-                        "CameraCapot"}, typeof(UnityEngine.MonoBehaviour))))));
+            offset = (UnityEngine.Transform)UnityScript.Lang.UnityRuntimeServices.Invoke(cars[curcar], "Find", new object[] {
+                        "CameraCapot"}, typeof(UnityEngine.MonoBehaviour));
         }else if (cameraMode == CameraMode.camera_capot) {
             cameraMode = CameraMode.camera_side;
-            offset = ((UnityEngine.Transform)(((UnityScript.Lang.UnityRuntimeServices.Invoke(cars[curcar], "Find", new object[] {
-                        "CameraSide"}, typeof(UnityEngine.MonoBehaviour))))));
+            offset = (UnityEngine.Transform)UnityScript.Lang.UnityRuntimeServices.Invoke(cars[curcar], "Find", new object[] {
+                        "CameraSide"}, typeof(UnityEngine.MonoBehaviour));
         }else if (cameraMode == CameraMode.camera_side) {
             cameraMode = CameraMode.camera_follow;
-            offset = ((UnityEngine.Transform)(cars[curcar]));
+            offset = (UnityEngine.Transform)cars[curcar];
         }
     }
 
     public virtual void  SelectNextCar (){
         // Turns off input on every car first, so only the car chosen below stays drivable.
-        for (int i = (0); i < cars.length; i++)
+        for (int i = 0; i < cars.length; i++)
             if (!Boo.Lang.Runtime.RuntimeServices.EqualityOperator(cars[i], null))
                 Boo.Lang.Runtime.RuntimeServices.SetProperty(Boo.Lang.Runtime.RuntimeServices.Invoke(cars[i], "GetComponent", new object[] {
                         "VehicleScript"}), "binputs", false);
@@ -75,7 +75,7 @@ public class FixedCam : UnityEngine.MonoBehaviour
     }
 
     public virtual void  Start (){
-        for (int i = (0); i < defaultcars.Length; i++)
+        for (int i = 0; i < defaultcars.Length; i++)
             cars.push(defaultcars[i]);
         SelectNextCar();
     }
@@ -100,8 +100,8 @@ public class FixedCam : UnityEngine.MonoBehaviour
             // that backward rotation.
             transform.position = offset.position;
             transform.LookAt(offset.position - offset.forward);
-            transform.position = offset.position + new UnityEngine.Vector3(((float)(0)), ((float)(0.5)), ((float)(0)));
-            transform.position = transform.position - offset.forward * ((float)(2));
+            transform.position = offset.position + new UnityEngine.Vector3(0, 0.5f, 0);
+            transform.position = transform.position - offset.forward * 2;
             // Skips the normal mode handling for this frame.
             return ;
         }
@@ -112,7 +112,7 @@ public class FixedCam : UnityEngine.MonoBehaviour
             float curmag = 10000000;
             currspotidx = 0;
             UnityEngine.Vector3 distancevector = offset.position;
-            for (int i = (0); i < cameraspots.Length; i++) {
+            for (int i = 0; i < cameraspots.Length; i++) {
                 distancevector = offset.position - cameraspots[i].position;
                 if (!(distancevector.magnitude >= curmag)) {
                     curmag = distancevector.magnitude;
@@ -139,7 +139,7 @@ public class FixedCam : UnityEngine.MonoBehaviour
         float currentHeight = transform.position.y;
         currentRotationAngle = UnityEngine.Mathf.LerpAngle(currentRotationAngle, wantedRotationAngle, rotationDamping * UnityEngine.Time.deltaTime);
         currentHeight = UnityEngine.Mathf.Lerp(currentHeight, wantedHeight, heightDamping * UnityEngine.Time.deltaTime);
-        UnityEngine.Quaternion currentRotation = UnityEngine.Quaternion.Euler(((float)(0)), currentRotationAngle, ((float)(0)));
+        UnityEngine.Quaternion currentRotation = UnityEngine.Quaternion.Euler(0, currentRotationAngle, 0);
         transform.position = offset.position;
         transform.position = transform.position - currentRotation * UnityEngine.Vector3.forward * distance;
         UnityEngine.Vector3 cameraPosition = transform.position;

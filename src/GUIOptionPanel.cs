@@ -85,12 +85,12 @@ public class GUIOptionPanel : MonoBehaviour
 		{
 			// The window gets a fresh rect every frame, leaving a 100 px margin on each side, so
 			// the returned m_window never affects its placement.
-			m_window = GUILayout.Window(1122, new Rect((float)100,(float)100,(float)(Screen.width-200),(float)(Screen.height-200)),
+			m_window = GUILayout.Window(1122, new Rect(100,100,Screen.width-200,Screen.height-200),
 			 OnGUINickName, "Enter your details:");
 		}
 		else if (m_current_page == GUIOptionPanelPage.e_MainOption)
 		{
-			m_window = GUILayout.Window(1122, new Rect((float)100,(float)100,(float)(Screen.width-200),(float)(Screen.height-200)),
+			m_window = GUILayout.Window(1122, new Rect(100,100,Screen.width-200,Screen.height-200),
 			 OnGUIMainOption, "Options:");
 		}
     }

@@ -373,7 +373,7 @@ public class GameMaster : MonoBehaviour {
 		// set name
 		m_players[ index_in ].m_name = playername_in;
 		
-		((Transform)(m_players[ index_in ].m_car)).name = "PLAYER"+index_in;
+		m_players[ index_in ].m_car.name = "PLAYER"+index_in;
 		m_players[ index_in ].m_current_racetrigger = -1;
 		m_players[ index_in ].m_time_race_complete = 0.0f;
 
@@ -449,14 +449,14 @@ public class GameMaster : MonoBehaviour {
 		int idx = GetIndexForTransform( collidertransform );
 		if( idx != -1 )
 		{
-			Debug.Log("=> Player :"+((Transform)m_players[ idx ].m_car).transform.name);
+			Debug.Log("=> Player :"+m_players[ idx ].m_car.transform.name);
 			if( m_players[ idx ].m_current_racetrigger == (index_in-1) )
 			{
-				Debug.Log("=> Player :"+((Transform)m_players[ idx ].m_car).transform.name +"  CHECKPOINT VALID:"+ index_in);
+				Debug.Log("=> Player :"+m_players[ idx ].m_car.transform.name +"  CHECKPOINT VALID:"+ index_in);
 				m_players[ idx ].m_current_racetrigger = index_in;
 			} else 
 			{
-				Debug.Log("**ERROR** => Player :"+((Transform)m_players[ idx ].m_car).transform.name +"  INVALID CHECKPOINT :"+ index_in);
+				Debug.Log("**ERROR** => Player :"+m_players[ idx ].m_car.transform.name +"  INVALID CHECKPOINT :"+ index_in);
 			}
 			
 			//Should we handle the race complete trigger ?
@@ -475,7 +475,7 @@ public class GameMaster : MonoBehaviour {
 		
 		//1. Block the Player's controls
 		VehicleScript vscript = m_players[ player_idx_in ].m_car.GetComponent<VehicleScript>();
-		if( (bool)vscript )
+		if( vscript )
 		{
 			vscript.SetInput( 0.0f , 0.0f , 1.0f );
 			vscript.bforcebreak = true;

@@ -11,7 +11,7 @@ using System;
 public class Kong : UnityEngine.MonoBehaviour
 {
     public bool isKongregate;
-    public int userId = default(int);
+    public int userId;
     public string username = "Guest";
     public string gameAuthToken = string.Empty;
     public virtual void  Start (){
@@ -25,18 +25,18 @@ public class Kong : UnityEngine.MonoBehaviour
         isKongregate = true;
         // The string must hold at least three '|'-separated parts, since indices 0 to 2 are read
         // without checking.
-        string[] userInfo = System.Convert.ToString(userInfoString).Split(char.Parse("|"));
-        userId = System.Convert.ToInt32(UnityScript.Lang.UnityBuiltins.parseInt(userInfo[0]));
-        username = ((string)(userInfo[1]));
-        gameAuthToken = ((string)(userInfo[2]));
+        string[] userInfo = System.Convert.ToString(userInfoString).Split('|');
+        userId = UnityScript.Lang.UnityBuiltins.parseInt(userInfo[0]);
+        username = userInfo[1];
+        gameAuthToken = userInfo[2];
         UnityEngine.Application.ExternalCall("kongregate.stats.submit", "Loaded", 1);
     }
 
     public virtual void  OnKongregateUserSignedIn (object userInfoString){
-        string[] userInfo = System.Convert.ToString(userInfoString).Split(char.Parse("|"));
-        userId = System.Convert.ToInt32(UnityScript.Lang.UnityBuiltins.parseInt(userInfo[0]));
-        username = ((string)(userInfo[1]));
-        gameAuthToken = ((string)(userInfo[2]));
+        string[] userInfo = System.Convert.ToString(userInfoString).Split('|');
+        userId = UnityScript.Lang.UnityBuiltins.parseInt(userInfo[0]);
+        username = userInfo[1];
+        gameAuthToken = userInfo[2];
         UnityEngine.Transform gameGameObject = null;
         // The leading "/" makes `Find` search from the scene root, not among this object's
         // children.

@@ -8,12 +8,12 @@
 public class Logic : UnityEngine.MonoBehaviour
 {
     public UnityEngine.Material[] skies;
-    public int currentMaterial = default(int);
+    public int currentMaterial;
     public UnityEngine.GUIText skyNameGuiText;
     public virtual void  Start (){
         currentMaterial = 0;
-        UnityEngine.RenderSettings.skybox = (skies[currentMaterial]);
-        skyNameGuiText.text = ((UnityEngine.Object)(skies[currentMaterial])).name;
+        UnityEngine.RenderSettings.skybox = skies[currentMaterial];
+        skyNameGuiText.text = skies[currentMaterial].name;
         UnityEngine.Screen.showCursor = false;
         UnityEngine.Screen.lockCursor = true;
     }
@@ -35,8 +35,8 @@ public class Logic : UnityEngine.MonoBehaviour
         currentMaterial++;
         if (currentMaterial == skies.Length)
             currentMaterial = 0;
-        UnityEngine.RenderSettings.skybox = (skies[currentMaterial]);
-        skyNameGuiText.text = ((UnityEngine.Object)(skies[currentMaterial])).name;
+        UnityEngine.RenderSettings.skybox = skies[currentMaterial];
+        skyNameGuiText.text = skies[currentMaterial].name;
     }
 
     public virtual void  Main (){

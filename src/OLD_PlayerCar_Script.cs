@@ -83,7 +83,7 @@ public class OLD_PlayerCar_Script : MonoBehaviour
     public virtual void Start()
     {
         gameevents_obj = GameObject.Find("/Game");
-        if (!(bool) gameevents_obj)
+        if (!gameevents_obj)
         {
             print("**TouchedObjectScript()** =>ERROR  object '/GAME' not Found");
         }
@@ -102,7 +102,7 @@ public class OLD_PlayerCar_Script : MonoBehaviour
             print(RuntimeServices.op_Addition("**INFO** Found Masses for Car:", this.name));
         CurrentGear = 0;
         TimeLastGearChange = 0;
-        if ((bool) caraudioPrefab)
+        if (caraudioPrefab)
         {
             caraudio = (GameObject) Instantiate(caraudioPrefab, Vector3.zero, Quaternion.identity);
             caraudio.transform.position = Vector3.zero;
@@ -203,13 +203,13 @@ public class OLD_PlayerCar_Script : MonoBehaviour
         ManageGearBox1();
         ManageDriftcounter();
 
-        if ((bool) gameevents_obj)
+        if (gameevents_obj)
         {
             UnityRuntimeServices.Invoke(gameevents_obj.GetComponent("GameplayEvents"), "SetSpeed", new object[] {CurrentVelocityKMH}, typeof (MonoBehaviour));
             UnityRuntimeServices.Invoke(gameevents_obj.GetComponent("GameplayEvents"), "SetRPM", new object[] {EngineRPM, MaxEngineRPM}, typeof (MonoBehaviour));
         }
         aero_obj.audio.volume = Mathf.Lerp(0, 0.5f, CurrentVelocityKMH / 150);
-        if ((bool) caraudio) UnityRuntimeServices.Invoke(caraudio.GetComponent(typeof (caraudiomgr)), "SetParams", new object[] {transform.position, EngineRPM, MaxEngineRPM, CurrentGear, VerticalAxis}, typeof (MonoBehaviour));
+        if (caraudio) UnityRuntimeServices.Invoke(caraudio.GetComponent(typeof (caraudiomgr)), "SetParams", new object[] {transform.position, EngineRPM, MaxEngineRPM, CurrentGear, VerticalAxis}, typeof (MonoBehaviour));
     }
 
     public virtual void ManageDriftcounter()
@@ -240,7 +240,7 @@ public class OLD_PlayerCar_Script : MonoBehaviour
                 if (prev_drift == 0 && curr_drift == 1)
                 {
                     drifttimestart = Time.time;
-                    if ((bool) gameevents_obj) UnityRuntimeServices.Invoke(gameevents_obj.GetComponent("GameplayEvents"), "OnDriftStart", new object[0], typeof (MonoBehaviour));
+                    if (gameevents_obj) UnityRuntimeServices.Invoke(gameevents_obj.GetComponent("GameplayEvents"), "OnDriftStart", new object[0], typeof (MonoBehaviour));
                 }
             }
             else
@@ -256,7 +256,7 @@ public class OLD_PlayerCar_Script : MonoBehaviour
         {
             driftangle = 0;
             driftspeed = 0;
-            if ((bool) gameevents_obj) UnityRuntimeServices.Invoke(gameevents_obj.GetComponent("GameplayEvents"), "OnDriftEnd", new object[0], typeof (MonoBehaviour));
+            if (gameevents_obj) UnityRuntimeServices.Invoke(gameevents_obj.GetComponent("GameplayEvents"), "OnDriftEnd", new object[0], typeof (MonoBehaviour));
         }
     }
 
@@ -294,8 +294,8 @@ public class OLD_PlayerCar_Script : MonoBehaviour
         if (IsFrontWheelDrive && IsBackWheelDrive) WheelsDrive = true;
         if (WheelsDrive)
         {
-            FrontTorqueSplit = (float) FourWheel_FrontTorqueSplit;
-            BackTorqueSplit = (float) FourWheel_BackTorqueSplit;
+            FrontTorqueSplit = FourWheel_FrontTorqueSplit;
+            BackTorqueSplit = FourWheel_BackTorqueSplit;
         }
         if (!BackLeftWheel.isGrounded)
             LoadBackLeftWheel = LoadBackLeftWheel + 0.3f;
@@ -327,30 +327,30 @@ public class OLD_PlayerCar_Script : MonoBehaviour
         {
             if (VerticalAxis == 0 || bforcebreak)
             {
-                FrontLeftWheel.brakeTorque = (float)EngineInertia * (float)GearRatio[CurrentGear] * FrontTorqueSplit;
-                FrontRightWheel.brakeTorque = (float)EngineInertia * (float)GearRatio[CurrentGear] * FrontTorqueSplit;
+                FrontLeftWheel.brakeTorque = EngineInertia * GearRatio[CurrentGear] * FrontTorqueSplit;
+                FrontRightWheel.brakeTorque = EngineInertia * GearRatio[CurrentGear] * FrontTorqueSplit;
                 FrontLeftWheel.motorTorque = 0;
                 FrontRightWheel.motorTorque = 0;
             }
             else
             {
-                FrontLeftWheel.motorTorque = (float)EngineTorque * (float)TMPTq * (float)GearRatio[CurrentGear] * VerticalAxis * FrontTorqueSplit / LoadFrontLeftWheel;
-                FrontRightWheel.motorTorque = (float)EngineTorque * (float)TMPTq * (float)GearRatio[CurrentGear] * VerticalAxis * FrontTorqueSplit / LoadFrontRightWheel;
+                FrontLeftWheel.motorTorque = EngineTorque * TMPTq * GearRatio[CurrentGear] * VerticalAxis * FrontTorqueSplit / LoadFrontLeftWheel;
+                FrontRightWheel.motorTorque = EngineTorque * TMPTq * GearRatio[CurrentGear] * VerticalAxis * FrontTorqueSplit / LoadFrontRightWheel;
             }
         }
         if (IsBackWheelDrive)
         {
             if (VerticalAxis == 0 || bforcebreak)
             {
-                BackLeftWheel.brakeTorque = (float)EngineInertia * (float)GearRatio[CurrentGear] * BackTorqueSplit;
-                BackRightWheel.brakeTorque = (float)EngineInertia * (float)GearRatio[CurrentGear] * BackTorqueSplit;
+                BackLeftWheel.brakeTorque = EngineInertia * GearRatio[CurrentGear] * BackTorqueSplit;
+                BackRightWheel.brakeTorque = EngineInertia * GearRatio[CurrentGear] * BackTorqueSplit;
                 BackLeftWheel.motorTorque = 0;
                 BackRightWheel.motorTorque = 0;
             }
             else
             {
-                BackLeftWheel.motorTorque = (float)EngineTorque * (float)TMPTq * (float)GearRatio[CurrentGear] * VerticalAxis * BackTorqueSplit / LoadBackLeftWheel;
-                BackRightWheel.motorTorque = (float)EngineTorque * (float)TMPTq * (float)GearRatio[CurrentGear] * VerticalAxis * BackTorqueSplit / LoadBackRightWheel;
+                BackLeftWheel.motorTorque = EngineTorque * TMPTq * GearRatio[CurrentGear] * VerticalAxis * BackTorqueSplit / LoadBackLeftWheel;
+                BackRightWheel.motorTorque = EngineTorque * TMPTq * GearRatio[CurrentGear] * VerticalAxis * BackTorqueSplit / LoadBackRightWheel;
             }
         }
     }
@@ -436,14 +436,14 @@ public class OLD_PlayerCar_Script : MonoBehaviour
     {
         if(!bguivar_init)
         {
-            LowSpeedGripStiffnessBack_value = (float) LowSpeedGripStiffnessBack;
-            HighSpeedGripStiffnessBack_value = (float) HighSpeedGripStiffnessBack;
-            LowSpeedGripStiffnessFront_value = (float) LowSpeedGripStiffnessFront;
-            HighSpeedGripStiffnessFront_value = (float) HighSpeedGripStiffnessFront;
-            LowSpeedGripStiffnessBackForward_value = (float) LowSpeedGripStiffnessBackForward;
-            HighSpeedGripStiffnessBackForward_value = (float) HighSpeedGripStiffnessBackForward;
-            LowSpeedGripStiffnessFrontForward_value = (float) LowSpeedGripStiffnessFrontForward;
-            HighSpeedGripStiffnessFrontForward_value = (float) HighSpeedGripStiffnessFrontForward;
+            LowSpeedGripStiffnessBack_value = LowSpeedGripStiffnessBack;
+            HighSpeedGripStiffnessBack_value = HighSpeedGripStiffnessBack;
+            LowSpeedGripStiffnessFront_value = LowSpeedGripStiffnessFront;
+            HighSpeedGripStiffnessFront_value = HighSpeedGripStiffnessFront;
+            LowSpeedGripStiffnessBackForward_value = LowSpeedGripStiffnessBackForward;
+            HighSpeedGripStiffnessBackForward_value = HighSpeedGripStiffnessBackForward;
+            LowSpeedGripStiffnessFrontForward_value = LowSpeedGripStiffnessFrontForward;
+            HighSpeedGripStiffnessFrontForward_value = HighSpeedGripStiffnessFrontForward;
             bguivar_init = true;
         }
         int y = 10;

@@ -32,7 +32,7 @@ public class Path : MonoBehaviour {
 
             // The lookup by type name returns null when the component is absent, which ends the
             // scan.
-            PathPoint point = ((GameObject)child.gameObject).GetComponent("PathPoint") as PathPoint;
+            PathPoint point = child.gameObject.GetComponent("PathPoint") as PathPoint;
             if (point == null)
             {
                 break;

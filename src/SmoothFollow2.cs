@@ -32,9 +32,9 @@ public class SmoothFollow2 : UnityEngine.MonoBehaviour
         // Damp the height
         currentHeight = UnityEngine.Mathf.Lerp(currentHeight, wantedHeight, heightDamping * UnityEngine.Time.deltaTime);
         // Convert the angle into a rotation
-        UnityEngine.Quaternion currentRotation = UnityEngine.Quaternion.Euler(((float)(0)), currentRotationAngle, ((float)(0)));
+        UnityEngine.Quaternion currentRotation = UnityEngine.Quaternion.Euler(0, currentRotationAngle, 0);
         // Place the camera at a fixed offset from the target
-        transform.position = target.position - new UnityEngine.Vector3(((float)(10)), ((float)(10)), ((float)(0)));
+        transform.position = target.position - new UnityEngine.Vector3(10, 10, 0);
         // Set the height of the camera
         UnityEngine.Vector3 cameraPosition = transform.position;
         // With `heightDamping` 2 and a 0.02 s frame, the camera closes 4% of the height gap each

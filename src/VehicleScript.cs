@@ -89,7 +89,7 @@ public class VehicleScript : MonoBehaviour
 	{
 		//Find the GAME OBJECT
 		gameevents_obj = GameObject.Find("/Game");	
-		if(!(bool)gameevents_obj)
+		if(!gameevents_obj)
 			print("**TouchedObjectScript()** =>ERROR  object '/GAME' not Found");
 		
 		OriginalCenterOfMass = rigidbody.centerOfMass;

@@ -23,22 +23,22 @@ public class caraudiomgr : UnityEngine.MonoBehaviour
     /// By default, each pitch curve maps 0 to 0.5 and 1 to 2, and each volume curve fades from 1 at
     /// 0 to 0 at 1.
     /// </summary>
-    public UnityEngine.AnimationCurve idle_pitch_urve = UnityEngine.AnimationCurve.Linear(((float)(0)), ((float)(0.5)), ((float)(1)), ((float)(2)));
-    public UnityEngine.AnimationCurve idle_volume_curve = UnityEngine.AnimationCurve.Linear(((float)(0)), ((float)(1)), ((float)(1)), ((float)(0)));
-    public UnityEngine.AnimationCurve low_pitch_curve = UnityEngine.AnimationCurve.Linear(((float)(0)), ((float)(0.5)), ((float)(1)), ((float)(2)));
-    public UnityEngine.AnimationCurve low_volume_curve = UnityEngine.AnimationCurve.Linear(((float)(0)), ((float)(1)), ((float)(1)), ((float)(0)));
-    public UnityEngine.AnimationCurve mid_pitch_curve = UnityEngine.AnimationCurve.Linear(((float)(0)), ((float)(0.5)), ((float)(1)), ((float)(2)));
-    public UnityEngine.AnimationCurve mid_volume_curve = UnityEngine.AnimationCurve.Linear(((float)(0)), ((float)(1)), ((float)(1)), ((float)(0)));
-    public UnityEngine.AnimationCurve hi_pitch_curve = UnityEngine.AnimationCurve.Linear(((float)(0)), ((float)(0.5)), ((float)(1)), ((float)(2)));
-    public UnityEngine.AnimationCurve hi_volume_curve = UnityEngine.AnimationCurve.Linear(((float)(0)), ((float)(1)), ((float)(1)), ((float)(0)));
-    public UnityEngine.AnimationCurve turbo_curve = UnityEngine.AnimationCurve.Linear(((float)(0)), ((float)(1)), ((float)(1)), ((float)(0)));
+    public UnityEngine.AnimationCurve idle_pitch_urve = UnityEngine.AnimationCurve.Linear(0, 0.5f, 1, 2);
+    public UnityEngine.AnimationCurve idle_volume_curve = UnityEngine.AnimationCurve.Linear(0, 1, 1, 0);
+    public UnityEngine.AnimationCurve low_pitch_curve = UnityEngine.AnimationCurve.Linear(0, 0.5f, 1, 2);
+    public UnityEngine.AnimationCurve low_volume_curve = UnityEngine.AnimationCurve.Linear(0, 1, 1, 0);
+    public UnityEngine.AnimationCurve mid_pitch_curve = UnityEngine.AnimationCurve.Linear(0, 0.5f, 1, 2);
+    public UnityEngine.AnimationCurve mid_volume_curve = UnityEngine.AnimationCurve.Linear(0, 1, 1, 0);
+    public UnityEngine.AnimationCurve hi_pitch_curve = UnityEngine.AnimationCurve.Linear(0, 0.5f, 1, 2);
+    public UnityEngine.AnimationCurve hi_volume_curve = UnityEngine.AnimationCurve.Linear(0, 1, 1, 0);
+    public UnityEngine.AnimationCurve turbo_curve = UnityEngine.AnimationCurve.Linear(0, 1, 1, 0);
     /// <summary>
     /// Divisor for every rpm ratio below; at zero, the ratio becomes infinite or NaN.
     /// </summary>
     public float MaxEngineRPM = 3000f;
-    public float EngineRPM = default(float);
-    public int CurrentGear = default(int);
-    public float Throttle = default(float);
+    public float EngineRPM;
+    public int CurrentGear;
+    public float Throttle;
     /// <summary>
     /// True means live values from `SetParams`; false means the hand-set `OnGUI` sliders.
     /// </summary>
@@ -46,35 +46,35 @@ public class caraudiomgr : UnityEngine.MonoBehaviour
     public virtual void  Start (){
         // `.gameObject` is read straight from each `Find` result, so every named child, including
         // "turbo", must exist or `Start` throws.
-        idle_obj = ((UnityEngine.Component)transform.Find("engineidle")).gameObject;
-        low_off_obj = ((UnityEngine.Component)transform.Find("enginelow_offload")).gameObject;
-        mid_off_obj = ((UnityEngine.Component)transform.Find("enginemiddle_offload")).gameObject;
-        hi_off_obj = ((UnityEngine.Component)transform.Find("enginehigh_offload")).gameObject;
-        low_on_obj = ((UnityEngine.Component)transform.Find("enginelow_onload")).gameObject;
-        mid_on_obj = ((UnityEngine.Component)transform.Find("enginemiddle_onload")).gameObject;
-        hi_on_obj = ((UnityEngine.Component)transform.Find("enginehigh_onload")).gameObject;
-        gearup = ((UnityEngine.Component)transform.Find("gear")).gameObject;
-        turbo = ((UnityEngine.Component)transform.Find("turbo")).gameObject;
+        idle_obj = transform.Find("engineidle").gameObject;
+        low_off_obj = transform.Find("enginelow_offload").gameObject;
+        mid_off_obj = transform.Find("enginemiddle_offload").gameObject;
+        hi_off_obj = transform.Find("enginehigh_offload").gameObject;
+        low_on_obj = transform.Find("enginelow_onload").gameObject;
+        mid_on_obj = transform.Find("enginemiddle_onload").gameObject;
+        hi_on_obj = transform.Find("enginehigh_onload").gameObject;
+        gearup = transform.Find("gear").gameObject;
+        turbo = transform.Find("turbo").gameObject;
         // Zero volume and pitch keep every layer silent until the first `Update` computes real
         // values.
-        idle_obj.audio.volume = ((float)(0));
-        low_off_obj.audio.volume = ((float)(0));
-        mid_off_obj.audio.volume = ((float)(0));
-        hi_off_obj.audio.volume = ((float)(0));
-        low_on_obj.audio.volume = ((float)(0));
-        mid_on_obj.audio.volume = ((float)(0));
-        hi_on_obj.audio.volume = ((float)(0));
+        idle_obj.audio.volume = 0;
+        low_off_obj.audio.volume = 0;
+        mid_off_obj.audio.volume = 0;
+        hi_off_obj.audio.volume = 0;
+        low_on_obj.audio.volume = 0;
+        mid_on_obj.audio.volume = 0;
+        hi_on_obj.audio.volume = 0;
         if (turbo)
-            turbo.audio.volume = ((float)(0));
-        idle_obj.audio.pitch = ((float)(0));
-        low_off_obj.audio.pitch = ((float)(0));
-        mid_off_obj.audio.pitch = ((float)(0));
-        hi_off_obj.audio.pitch = ((float)(0));
-        low_on_obj.audio.pitch = ((float)(0));
-        mid_on_obj.audio.pitch = ((float)(0));
-        hi_on_obj.audio.pitch = ((float)(0));
+            turbo.audio.volume = 0;
+        idle_obj.audio.pitch = 0;
+        low_off_obj.audio.pitch = 0;
+        mid_off_obj.audio.pitch = 0;
+        hi_off_obj.audio.pitch = 0;
+        low_on_obj.audio.pitch = 0;
+        mid_on_obj.audio.pitch = 0;
+        hi_on_obj.audio.pitch = 0;
         if (turbo)
-            turbo.audio.pitch = ((float)(0));
+            turbo.audio.pitch = 0;
     }
 
     public virtual void  SetParams (UnityEngine.Vector3 pos_in, float EngineRPM_in, float MaxEngineRPM_in, float CurrentGear_in, float throttle_in){
@@ -140,10 +140,10 @@ public class caraudiomgr : UnityEngine.MonoBehaviour
     public virtual void  OnGUI (){
         if (blinked)
             return ;
-        UnityEngine.GUI.Box(new UnityEngine.Rect(((float)(10)), ((float)(10)), ((float)(90)), ((float)(20))), "Throttle:" + Throttle);
-        Throttle = UnityEngine.GUI.HorizontalSlider(new UnityEngine.Rect(((float)(100)), ((float)(10)), ((float)(100)), ((float)(20))), Throttle, ((float)(0)), ((float)(1)));
-        UnityEngine.GUI.Box(new UnityEngine.Rect(((float)(10)), ((float)(30)), ((float)(90)), ((float)(20))), "RPM:" + EngineRPM);
-        EngineRPM = UnityEngine.GUI.HorizontalSlider(new UnityEngine.Rect(((float)(100)), ((float)(30)), ((float)(100)), ((float)(20))), EngineRPM, ((float)(0)), MaxEngineRPM);
+        UnityEngine.GUI.Box(new UnityEngine.Rect(10, 10, 90, 20), "Throttle:" + Throttle);
+        Throttle = UnityEngine.GUI.HorizontalSlider(new UnityEngine.Rect(100, 10, 100, 20), Throttle, 0, 1);
+        UnityEngine.GUI.Box(new UnityEngine.Rect(10, 30, 90, 20), "RPM:" + EngineRPM);
+        EngineRPM = UnityEngine.GUI.HorizontalSlider(new UnityEngine.Rect(100, 30, 100, 20), EngineRPM, 0, MaxEngineRPM);
     }
 
     /// <summary>
@@ -165,7 +165,7 @@ public class caraudiomgr : UnityEngine.MonoBehaviour
         transform.rotation = UnityEngine.Quaternion.identity;
         // Pitch input is the rpm ratio plus a tenth of the throttle. For example, throttle 1 and
         // 1500/3000 rpm give 0.6, which the default curve maps to pitch 1.4.
-        float RevMult = Throttle / ((float)(10));
+        float RevMult = Throttle / 10;
         idle_obj.audio.pitch = idle_pitch_urve.Evaluate(RevMult + (EngineRPM / MaxEngineRPM));
         low_off_obj.audio.pitch = low_pitch_curve.Evaluate(RevMult + (EngineRPM / MaxEngineRPM));
         mid_off_obj.audio.pitch = mid_pitch_curve.Evaluate(RevMult + (EngineRPM / MaxEngineRPM));
@@ -186,37 +186,37 @@ public class caraudiomgr : UnityEngine.MonoBehaviour
             hi_on_obj.audio.pitch = hi_pitch_curve.Evaluate(RevMult + (EngineRPM / MaxEngineRPM));
         // Volume input is the rpm ratio plus half the throttle. For example, throttle 1 at ratio
         // 0.5 gives 1.0, which the default curve maps to 0.
-        float RevMult2 = Throttle / ((float)(2));
+        float RevMult2 = Throttle / 2;
         // Idle keeps this volume, while a band's volumes are replaced below whenever both of its
         // versions exist.
-        idle_obj.audio.volume = idle_volume_curve.Evaluate(RevMult2 + ((EngineRPM / MaxEngineRPM)));
+        idle_obj.audio.volume = idle_volume_curve.Evaluate(RevMult2 + (EngineRPM / MaxEngineRPM));
         if (low_off_obj)
-            low_off_obj.audio.volume = low_volume_curve.Evaluate(RevMult2 + ((EngineRPM / MaxEngineRPM)));
+            low_off_obj.audio.volume = low_volume_curve.Evaluate(RevMult2 + (EngineRPM / MaxEngineRPM));
         if (low_on_obj)
-            low_on_obj.audio.volume = low_volume_curve.Evaluate(RevMult2 + ((EngineRPM / MaxEngineRPM)));
+            low_on_obj.audio.volume = low_volume_curve.Evaluate(RevMult2 + (EngineRPM / MaxEngineRPM));
         if (mid_off_obj)
-            mid_off_obj.audio.volume = mid_volume_curve.Evaluate(RevMult2 + ((EngineRPM / MaxEngineRPM)));
+            mid_off_obj.audio.volume = mid_volume_curve.Evaluate(RevMult2 + (EngineRPM / MaxEngineRPM));
         if (mid_on_obj)
-            mid_on_obj.audio.volume = mid_volume_curve.Evaluate(RevMult2 + ((EngineRPM / MaxEngineRPM)));
+            mid_on_obj.audio.volume = mid_volume_curve.Evaluate(RevMult2 + (EngineRPM / MaxEngineRPM));
         if (hi_off_obj)
-            hi_off_obj.audio.volume = hi_volume_curve.Evaluate(RevMult2 + ((EngineRPM / MaxEngineRPM)));
+            hi_off_obj.audio.volume = hi_volume_curve.Evaluate(RevMult2 + (EngineRPM / MaxEngineRPM));
         if (hi_on_obj)
-            hi_on_obj.audio.volume = hi_volume_curve.Evaluate(RevMult2 + ((EngineRPM / MaxEngineRPM)));
+            hi_on_obj.audio.volume = hi_volume_curve.Evaluate(RevMult2 + (EngineRPM / MaxEngineRPM));
         // When a band has both versions, the volume curve is read on the rpm ratio alone. Off-load
         // is scaled by 1 plus throttle and on-load by twice the throttle. For example, a curve
         // value of 0.5 at throttle 0.5 gives off 0.75 and on 0.5; at throttle 0 the on-load layer
         // is silent.
         if (low_off_obj && low_on_obj) {
-            low_off_obj.audio.volume = low_volume_curve.Evaluate(((EngineRPM / MaxEngineRPM))) * (1 + Throttle);
-            low_on_obj.audio.volume = low_volume_curve.Evaluate(((EngineRPM / MaxEngineRPM))) * 2 * Throttle;
+            low_off_obj.audio.volume = low_volume_curve.Evaluate((EngineRPM / MaxEngineRPM)) * (1 + Throttle);
+            low_on_obj.audio.volume = low_volume_curve.Evaluate((EngineRPM / MaxEngineRPM)) * 2 * Throttle;
         }
         if (mid_off_obj && mid_on_obj) {
-            mid_off_obj.audio.volume = mid_volume_curve.Evaluate(((EngineRPM / MaxEngineRPM))) * (1 + Throttle);
-            mid_on_obj.audio.volume = mid_volume_curve.Evaluate(((EngineRPM / MaxEngineRPM))) * 2 * Throttle;
+            mid_off_obj.audio.volume = mid_volume_curve.Evaluate((EngineRPM / MaxEngineRPM)) * (1 + Throttle);
+            mid_on_obj.audio.volume = mid_volume_curve.Evaluate((EngineRPM / MaxEngineRPM)) * 2 * Throttle;
         }
         if (hi_off_obj && hi_on_obj) {
-            hi_off_obj.audio.volume = hi_volume_curve.Evaluate(((EngineRPM / MaxEngineRPM))) * (1 + Throttle);
-            hi_on_obj.audio.volume = hi_volume_curve.Evaluate(((EngineRPM / MaxEngineRPM))) * 2 * Throttle;
+            hi_off_obj.audio.volume = hi_volume_curve.Evaluate((EngineRPM / MaxEngineRPM)) * (1 + Throttle);
+            hi_on_obj.audio.volume = hi_volume_curve.Evaluate((EngineRPM / MaxEngineRPM)) * 2 * Throttle;
         }
     }
 

@@ -119,7 +119,7 @@ public class gui : MonoBehaviour {
 						pl.m_car.transform.position = path.m_points[0].gameObject.transform.position;
 						pl.m_car.transform.rotation = path.m_points[0].gameObject.transform.rotation;
 						
-						VehicleScript vs = (VehicleScript)((GameObject)pl.m_car.gameObject).GetComponent("VehicleScript");
+						VehicleScript vs = (VehicleScript)pl.m_car.gameObject.GetComponent("VehicleScript");
 						if(vs) {
 							
 							Debug.Log("Vehicle Script Found");
@@ -151,7 +151,7 @@ public class gui : MonoBehaviour {
 						pl.m_car.transform.position = path.m_points[0].gameObject.transform.position;
 						pl.m_car.transform.rotation = path.m_points[0].gameObject.transform.rotation;
 						
-						VehicleScript vs = (VehicleScript)((GameObject)pl.m_car.gameObject).GetComponent("VehicleScript");
+						VehicleScript vs = (VehicleScript)pl.m_car.gameObject.GetComponent("VehicleScript");
 						if(vs) {
 							
 							Debug.Log("Vehicle Script Found");
@@ -170,7 +170,7 @@ public class gui : MonoBehaviour {
 						pl2.m_car.transform.position = path2.m_points[0].gameObject.transform.position;
 						pl2.m_car.transform.rotation = path2.m_points[0].gameObject.transform.rotation;
 
-						VehicleScript vs= (VehicleScript)((GameObject)pl2.m_car.gameObject).GetComponent("VehicleScript");
+						VehicleScript vs= (VehicleScript)pl2.m_car.gameObject.GetComponent("VehicleScript");
 						if(vs) {
 							
 							Debug.Log("Vehicle Script Found");
