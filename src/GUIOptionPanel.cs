@@ -200,8 +200,7 @@ public class GUIOptionPanel : MonoBehaviour
     /// </summary>
     private void ApplyValues()
     {
-        int val = m_GraphicsQuality_Value;
-        switch (val)
+        switch (m_GraphicsQuality_Value)
         {
             case 0:
                 QualitySettings.currentLevel = QualityLevel.Fastest;

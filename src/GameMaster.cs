@@ -544,8 +544,7 @@ public class GameMaster : MonoBehaviour {
 	public NetworkPlayer GetNetworkPlayer(string guid_in )
 	{
 		int i;
-		NetworkPlayer ME = Network.player;
-		if( ME.guid == guid_in )
+		if( Network.player.guid == guid_in )
 		{
 			return Network.player;
 		}

@@ -161,7 +161,6 @@ public class IAManagement : MonoBehaviour {
         {
             return;
         }
-        int rowIndex = carIdx;
         {
             AroundCar car;
             Transform otherCar;
@@ -188,7 +187,7 @@ public class IAManagement : MonoBehaviour {
                     otherCar = gm.m_players[i].m_car;
                     if (otherCar)
                     {
-                        car = m_AroundCarArray[rowIndex, i];
+                        car = m_AroundCarArray[carIdx, i];
                         if (car.m_IsInteresting)
                         {
                             IAEvent event_near_car = new IAEvent();

@@ -37,10 +37,9 @@ public class Kong : UnityEngine.MonoBehaviour
         userId = UnityScript.Lang.UnityBuiltins.parseInt(userInfo[0]);
         username = userInfo[1];
         gameAuthToken = userInfo[2];
-        UnityEngine.Transform gameGameObject = null;
         // The leading "/" makes `Find` search from the scene root, not among this object's
         // children.
-        gameGameObject = transform.Find("/Game");
+        UnityEngine.Transform gameGameObject = transform.Find("/Game");
         // If "Game" is missing, the user fields are still updated but no one is told.
         if (gameGameObject)
             gameGameObject.gameObject.SendMessage("SetUserSignedIn", username);

@@ -452,8 +452,7 @@ public class OLD_PlayerCar_Script : MonoBehaviour
         y = y + 20;
         if (bShowgui)
         {
-            var strw = string.Empty;
-            strw = RuntimeServices.op_Addition(string.Empty, EngineTorque);
+            var strw = RuntimeServices.op_Addition(string.Empty, EngineTorque);
             GUI.Label(new Rect(10, y, 250, 20), "EngineTorque(N/m)");
             strw = GUI.TextField(new Rect(250, y, 250, 20), strw);
             float torque;
