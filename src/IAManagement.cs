@@ -75,14 +75,10 @@ public class IAManagement : MonoBehaviour {
             m_AroundCarArray = null;
         
         
-        {
-            m_AroundCarArray = new AroundCar[m_arraySize, m_arraySize];
-		}
+        m_AroundCarArray = new AroundCar[m_arraySize, m_arraySize];
 
         
-        {
-            m_arrayCasterHit = new IACarRayCaster[m_arraySize];
-        }
+        m_arrayCasterHit = new IACarRayCaster[m_arraySize];
 
         for (int i = 0; i < m_arraySize; ++i)
         {
