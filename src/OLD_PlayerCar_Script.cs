@@ -119,9 +119,9 @@ public class OLD_PlayerCar_Script : MonoBehaviour
         FrontLeftWheel.steerAngle = MaxSteerAngle * HorizontalAxis;
         FrontRightWheel.steerAngle = MaxSteerAngle * HorizontalAxis;
         rigidbody.drag = rigidbody.velocity.magnitude / 130 + 0.015f;
-        var drag_coefficient = 2.2f;
+        var area_constant = 2.2f;
         var density_air_constant = 1.29f;
-        var area_constant = 0.0127f;
+        var drag_coefficient = 0.0127f;
         var drag = 0.5f * area_constant * drag_coefficient * density_air_constant * rigidbody.velocity.magnitude;
         rigidbody.drag = drag;
         int wheelon = 0;
@@ -288,11 +288,11 @@ public class OLD_PlayerCar_Script : MonoBehaviour
 
     public virtual void ManageAcceleration1()
     {
-        bool WheelsDrive = false;
+        bool bFourWheelDrive = false;
         float FrontTorqueSplit = 1.0f;
         float BackTorqueSplit = 1.0f;
-        if (IsFrontWheelDrive && IsBackWheelDrive) WheelsDrive = true;
-        if (WheelsDrive)
+        if (IsFrontWheelDrive && IsBackWheelDrive) bFourWheelDrive = true;
+        if (bFourWheelDrive)
         {
             FrontTorqueSplit = FourWheel_FrontTorqueSplit;
             BackTorqueSplit = FourWheel_BackTorqueSplit;
@@ -322,7 +322,7 @@ public class OLD_PlayerCar_Script : MonoBehaviour
         if (!(LoadBackRightWheel <= max_wheel_load)) LoadBackRightWheel = max_wheel_load;
         if (!(LoadFrontLeftWheel <= max_wheel_load)) LoadFrontLeftWheel = max_wheel_load;
         if (!(LoadFrontRightWheel <= max_wheel_load)) LoadFrontRightWheel = max_wheel_load;
-        var TMPTq = TqCurve.Evaluate(EngineRPM);
+        var acceptableTorque = TqCurve.Evaluate(EngineRPM);
         if (IsFrontWheelDrive)
         {
             if (VerticalAxis == 0 || bforcebreak)
@@ -334,8 +334,8 @@ public class OLD_PlayerCar_Script : MonoBehaviour
             }
             else
             {
-                FrontLeftWheel.motorTorque = EngineTorque * TMPTq * GearRatio[CurrentGear] * VerticalAxis * FrontTorqueSplit / LoadFrontLeftWheel;
-                FrontRightWheel.motorTorque = EngineTorque * TMPTq * GearRatio[CurrentGear] * VerticalAxis * FrontTorqueSplit / LoadFrontRightWheel;
+                FrontLeftWheel.motorTorque = EngineTorque * acceptableTorque * GearRatio[CurrentGear] * VerticalAxis * FrontTorqueSplit / LoadFrontLeftWheel;
+                FrontRightWheel.motorTorque = EngineTorque * acceptableTorque * GearRatio[CurrentGear] * VerticalAxis * FrontTorqueSplit / LoadFrontRightWheel;
             }
         }
         if (IsBackWheelDrive)
@@ -349,8 +349,8 @@ public class OLD_PlayerCar_Script : MonoBehaviour
             }
             else
             {
-                BackLeftWheel.motorTorque = EngineTorque * TMPTq * GearRatio[CurrentGear] * VerticalAxis * BackTorqueSplit / LoadBackLeftWheel;
-                BackRightWheel.motorTorque = EngineTorque * TMPTq * GearRatio[CurrentGear] * VerticalAxis * BackTorqueSplit / LoadBackRightWheel;
+                BackLeftWheel.motorTorque = EngineTorque * acceptableTorque * GearRatio[CurrentGear] * VerticalAxis * BackTorqueSplit / LoadBackLeftWheel;
+                BackRightWheel.motorTorque = EngineTorque * acceptableTorque * GearRatio[CurrentGear] * VerticalAxis * BackTorqueSplit / LoadBackRightWheel;
             }
         }
     }

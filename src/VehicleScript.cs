@@ -424,16 +424,16 @@ public class VehicleScript : MonoBehaviour
 		{		
 			if( TimeLastGearChange + TimeGearChangeDT < Time.time )
 			{					
-				bool pu = Input.GetButton("Fire3") || Input.GetKey("f");
-				bool pc = Input.GetButton("Fire2") || Input.GetKey("d");						
+				bool isShiftUp = Input.GetButton("Fire3") || Input.GetKey("f");
+				bool isShiftDown = Input.GetButton("Fire2") || Input.GetKey("d");						
 					
-				if(pu == true && CurrentGear < GearRatio.Length-1)
+				if(isShiftUp == true && CurrentGear < GearRatio.Length-1)
 				{
 					TimeLastGearChange = Time.time;
 					CurrentGear++;
 				}	
 				
-				if(pc == true && CurrentGear > 0)
+				if(isShiftDown == true && CurrentGear > 0)
 				{	
 					TimeLastGearChange = Time.time;
 					CurrentGear--;
