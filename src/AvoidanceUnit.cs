@@ -133,7 +133,7 @@ public class AvoidanceUnit
             UpdateAbort();
             return;
         }
-        if (m_parent.GetComponent<VehicleScript>().CurrentVelocityKMH < 30.0f)
+        if (m_parent.GetComponent<VehicleScript>().CurrentVelocityKMH < VehicleControlIA.MIN_OVERTAKING_SPEED)
         {
             UpdateAbort();
             return;
