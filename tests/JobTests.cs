@@ -4,7 +4,7 @@ using Xunit;
 public class JobTests : Play
 {
     [Fact]
-    public void J1_BootIntroShowsLoadingTurnsTheTargetAndRunsTheCineStepsToTheMainMenu()
+    public void BootIntroShowsLoadingTurnsTheTargetAndRunsTheCineStepsToTheMainMenu()
     {
         Do("wait 0.1");
         Assert.Contains("label Loading:100%", Screen);
@@ -29,7 +29,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J2_LoadingScreenCreatesGameOnceShowsProgressAndSpaceLoadsMenuGameOffline()
+    public void LoadingScreenCreatesGameOnceShowsProgressAndSpaceLoadsMenuGameOffline()
     {
         ToMainMenu();
         Assert.NotNull(Host.Find("/Game"));
@@ -41,7 +41,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J3_DeveloperMenuTogglesTheLobbyAndTheInputPanelAndLoadsALevel()
+    public void DeveloperMenuTogglesTheLobbyAndTheInputPanelAndLoadsALevel()
     {
         ToMainMenu();
         Assert.Contains("window Main Menu", Screen);
@@ -56,7 +56,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J4_TrainingOpensTrackSelectionAndGoLoadsTheTrackOffline()
+    public void TrainingOpensTrackSelectionAndGoLoadsTheTrackOffline()
     {
         ToMenuGame();
         Do("click Training");
@@ -71,7 +71,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J5_OptionsStoreNicknameQualityAndShadowsAndShowThemAfterARestart()
+    public void OptionsStoreNicknameQualityAndShadowsAndShowThemAfterARestart()
     {
         ToMenuGame();
         Do("click Options", "type alice", "click >>", "click Fastest", "click Far", "click Done");
@@ -91,7 +91,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J18_PortalSignInParsesTheUserAndGivesTheNameToGameMaster()
+    public void PortalSignInParsesTheUserAndGivesTheNameToGameMaster()
     {
         ToMainMenu();
         Do("send MyUnityObject OnKongregateUserSignedIn 7|alice|tok");
@@ -107,7 +107,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J6_MenuBarShowsTheExitButtonAndExitResetsTheGameForTheGameMenu()
+    public void MenuBarShowsTheExitButtonAndExitResetsTheGameForTheGameMenu()
     {
         ToTrainingRace();
         Assert.DoesNotContain("button [Exit race]", Screen);
@@ -129,7 +129,7 @@ public class JobTests : Play
     static readonly string[] s_lapToFinish = { "wait 0.4", "hold up+right 0.93", "wait 0.4", "hold up 3" };
 
     [Fact]
-    public void J7_OfflineRaceSpawnsTheGridCountsCheckpointsInOrderRanksTheFinishersAndEnds()
+    public void OfflineRaceSpawnsTheGridCountsCheckpointsInOrderRanksTheFinishersAndEnds()
     {
         ToTrainingRace();
         Path grid = Host.Find("/IA/spawnpoints").GetComponent<Path>();
@@ -160,7 +160,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J8_SandboxButtonsSpawnAnAICarOrTheWholeRaceAndTestDepFindsNoSlot()
+    public void SandboxButtonsSpawnAnAICarOrTheWholeRaceAndTestDepFindsNoSlot()
     {
         ToMainMenu();
         Do("click Track01");
@@ -177,7 +177,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J9_ArrowKeysDriveThePlayerCarThroughItsGearboxBrakesDirtAndTuningPanel()
+    public void ArrowKeysDriveThePlayerCarThroughItsGearboxBrakesDirtAndTuningPanel()
     {
         ToTrainingRace();
         VehicleScript car = Car(7).GetComponent<VehicleScript>();
@@ -204,7 +204,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J10_AICarsFollowTheRacingLineAroundTheTrackAndSlowForTheHalfCircle()
+    public void AICarsFollowTheRacingLineAroundTheTrackAndSlowForTheHalfCircle()
     {
         ToTrainingRace();
         Do("wait 25");
@@ -221,7 +221,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J11_EngineSoundFollowsRpmAndThrottleAndPlaysTheGearClip()
+    public void EngineSoundFollowsRpmAndThrottleAndPlaysTheGearClip()
     {
         ToTrainingRace();
         Do("wait 0.5");
@@ -236,7 +236,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J12_RaceCameraRidesThePlayerCarCtrlCyclesItsViewsAndTheSandboxCamerasTrail()
+    public void RaceCameraRidesThePlayerCarCtrlCyclesItsViewsAndTheSandboxCamerasTrail()
     {
         ToTrainingRace();
         FixedCam cam = Host.Find("/Main Camera").GetComponent<FixedCam>();
@@ -260,7 +260,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J19_GaugeDrawsTheNeedleAtTheAngleOfItsValue()
+    public void GaugeDrawsTheNeedleAtTheAngleOfItsValue()
     {
         ToSandBox();
         Do("set /Gauge compteur.Value 50");
@@ -268,7 +268,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J20_SkyboxCyclerNamesTheSkyAndEscapeFreesTheCursor()
+    public void SkyboxCyclerNamesTheSkyAndEscapeFreesTheCursor()
     {
         ToSandBox();
         Assert.Equal("Sky-Day", RenderSettings.skybox.name);
@@ -285,7 +285,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J21_StabilizerLeavesThePushedCapsuleMovingAndStopsItOnceSlow()
+    public void StabilizerLeavesThePushedCapsuleMovingAndStopsItOnceSlow()
     {
         ToSandBox();
         Rigidbody capsule = Host.Find("/Capsule").rigidbody;
@@ -298,7 +298,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J22_HoldingSpacePushesTheCapsule()
+    public void HoldingSpacePushesTheCapsule()
     {
         ToSandBox();
         Rigidbody capsule = Host.Find("/Capsule").rigidbody;
@@ -310,7 +310,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J23_WaterClipMovesTheTwoBoxesUpAndDownOutOfPhase()
+    public void WaterClipMovesTheTwoBoxesUpAndDownOutOfPhase()
     {
         ToSandBox();
         Transform box0 = Host.Find("/Water/Box0").transform, box1 = Host.Find("/Water/Box1").transform;
@@ -325,7 +325,7 @@ public class JobTests : Play
     }
 
     [Fact]
-    public void J24_OldCarDrivesFromTheAxesAndReportsSpeedRpmAndDriftsToGameplayEvents()
+    public void OldCarDrivesFromTheAxesAndReportsSpeedRpmAndDriftsToGameplayEvents()
     {
         ToSandBox();
         OLD_PlayerCar_Script old = Host.Find("/OldCar").GetComponent<OLD_PlayerCar_Script>();

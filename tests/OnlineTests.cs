@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// The online jobs J13-J17 and their rules: Alice plays here and hosts, the others are example processes of
+// The online jobs and their rules: Alice plays here and hosts, the others are example processes of
 // their own; all meet through the master server stand-in on 127.0.0.1. Frames follow the clock once Alice
 // is in the game menu, as the others' frames do.
 public class OnlineTests : Play, IClassFixture<Online>, IDisposable
@@ -61,7 +61,7 @@ public class OnlineTests : Play, IClassFixture<Online>, IDisposable
     static bool IsLevel(Peer peer, string level) { return peer.Ask("screen").StartsWith("--- screen (" + level + ","); }
 
     [Fact]
-    public void J13_TheConnectionTestAnswersHostingRegistersTheSessionAnotherPlayerJoinsAndLeaves()
+    public void TheConnectionTestAnswersHostingRegistersTheSessionAnotherPlayerJoinsAndLeaves()
     {
         Until(() => (bool)Private("doneTesting"), "the connection test");
         Assert.DoesNotContain("Problem", (string)Private("testMessage"));
@@ -83,7 +83,7 @@ public class OnlineTests : Play, IClassFixture<Online>, IDisposable
     }
 
     [Fact]
-    public void J14_EveryPlayerSeesTheSlotsAndNamesOfThoseBeforeHimAndALeavingPlayerFreesHisSlotEverywhere()
+    public void EveryPlayerSeesTheSlotsAndNamesOfThoseBeforeHimAndALeavingPlayerFreesHisSlotEverywhere()
     {
         Do("click Host a Session");
         Peer bob = Join("Bob");
@@ -109,7 +109,7 @@ public class OnlineTests : Play, IClassFixture<Online>, IDisposable
     };
 
     [Fact]
-    public void J15_GoLoadsTheHostsTrackEverywhereTheGridWaitsForAllEachCarMovesEverywhereAndTheHostSendsThePoints()
+    public void GoLoadsTheHostsTrackEverywhereTheGridWaitsForAllEachCarMovesEverywhereAndTheHostSendsThePoints()
     {
         Do("click Host a Session");
         Peer bob = Join("Bob");
@@ -141,7 +141,7 @@ public class OnlineTests : Play, IClassFixture<Online>, IDisposable
     }
 
     [Fact]
-    public void J16_ChatLinesGoBothWaysOpenTheReceiversChatAndEmptyTextIsNotSent()
+    public void ChatLinesGoBothWaysOpenTheReceiversChatAndEmptyTextIsNotSent()
     {
         Do("click Host a Session");
         Peer bob = Join("Bob");
@@ -161,7 +161,7 @@ public class OnlineTests : Play, IClassFixture<Online>, IDisposable
     }
 
     [Fact]
-    public void J17_TheHostsGameOptionsPickATrackForTheClientsAndGoLoadsItThere()
+    public void TheHostsGameOptionsPickATrackForTheClientsAndGoLoadsItThere()
     {
         Do("click Host a Session");
         Peer bob = Join("Bob");
