@@ -165,43 +165,43 @@ public class caraudiomgr : UnityEngine.MonoBehaviour
         transform.rotation = UnityEngine.Quaternion.identity;
         // Pitch input is the rpm ratio plus a tenth of the throttle. For example, throttle 1 and
         // 1500/3000 rpm give 0.6, which the default curve maps to pitch 1.4.
-        float RevMult = Throttle / 10;
-        idle_obj.audio.pitch = idle_pitch_urve.Evaluate(RevMult + (EngineRPM / MaxEngineRPM));
-        low_off_obj.audio.pitch = low_pitch_curve.Evaluate(RevMult + (EngineRPM / MaxEngineRPM));
-        mid_off_obj.audio.pitch = mid_pitch_curve.Evaluate(RevMult + (EngineRPM / MaxEngineRPM));
-        hi_off_obj.audio.pitch = hi_pitch_curve.Evaluate(RevMult + (EngineRPM / MaxEngineRPM));
+        float throttlecoef = Throttle / 10;
+        idle_obj.audio.pitch = idle_pitch_urve.Evaluate(throttlecoef + (EngineRPM / MaxEngineRPM));
+        low_off_obj.audio.pitch = low_pitch_curve.Evaluate(throttlecoef + (EngineRPM / MaxEngineRPM));
+        mid_off_obj.audio.pitch = mid_pitch_curve.Evaluate(throttlecoef + (EngineRPM / MaxEngineRPM));
+        hi_off_obj.audio.pitch = hi_pitch_curve.Evaluate(throttlecoef + (EngineRPM / MaxEngineRPM));
         // Off-load and on-load versions of a band use the same curve, so they always share a
         // pitch.
         if (low_off_obj)
-            low_off_obj.audio.pitch = low_pitch_curve.Evaluate(RevMult + (EngineRPM / MaxEngineRPM));
+            low_off_obj.audio.pitch = low_pitch_curve.Evaluate(throttlecoef + (EngineRPM / MaxEngineRPM));
         if (low_on_obj)
-            low_on_obj.audio.pitch = low_pitch_curve.Evaluate(RevMult + (EngineRPM / MaxEngineRPM));
+            low_on_obj.audio.pitch = low_pitch_curve.Evaluate(throttlecoef + (EngineRPM / MaxEngineRPM));
         if (mid_off_obj)
-            mid_off_obj.audio.pitch = mid_pitch_curve.Evaluate(RevMult + (EngineRPM / MaxEngineRPM));
+            mid_off_obj.audio.pitch = mid_pitch_curve.Evaluate(throttlecoef + (EngineRPM / MaxEngineRPM));
         if (mid_on_obj)
-            mid_on_obj.audio.pitch = mid_pitch_curve.Evaluate(RevMult + (EngineRPM / MaxEngineRPM));
+            mid_on_obj.audio.pitch = mid_pitch_curve.Evaluate(throttlecoef + (EngineRPM / MaxEngineRPM));
         if (hi_off_obj)
-            hi_off_obj.audio.pitch = hi_pitch_curve.Evaluate(RevMult + (EngineRPM / MaxEngineRPM));
+            hi_off_obj.audio.pitch = hi_pitch_curve.Evaluate(throttlecoef + (EngineRPM / MaxEngineRPM));
         if (hi_on_obj)
-            hi_on_obj.audio.pitch = hi_pitch_curve.Evaluate(RevMult + (EngineRPM / MaxEngineRPM));
+            hi_on_obj.audio.pitch = hi_pitch_curve.Evaluate(throttlecoef + (EngineRPM / MaxEngineRPM));
         // Volume input is the rpm ratio plus half the throttle. For example, throttle 1 at ratio
         // 0.5 gives 1.0, which the default curve maps to 0.
-        float RevMult2 = Throttle / 2;
+        float volume_coef = Throttle / 2;
         // Idle keeps this volume, while a band's volumes are replaced below whenever both of its
         // versions exist.
-        idle_obj.audio.volume = idle_volume_curve.Evaluate(RevMult2 + (EngineRPM / MaxEngineRPM));
+        idle_obj.audio.volume = idle_volume_curve.Evaluate(volume_coef + (EngineRPM / MaxEngineRPM));
         if (low_off_obj)
-            low_off_obj.audio.volume = low_volume_curve.Evaluate(RevMult2 + (EngineRPM / MaxEngineRPM));
+            low_off_obj.audio.volume = low_volume_curve.Evaluate(volume_coef + (EngineRPM / MaxEngineRPM));
         if (low_on_obj)
-            low_on_obj.audio.volume = low_volume_curve.Evaluate(RevMult2 + (EngineRPM / MaxEngineRPM));
+            low_on_obj.audio.volume = low_volume_curve.Evaluate(volume_coef + (EngineRPM / MaxEngineRPM));
         if (mid_off_obj)
-            mid_off_obj.audio.volume = mid_volume_curve.Evaluate(RevMult2 + (EngineRPM / MaxEngineRPM));
+            mid_off_obj.audio.volume = mid_volume_curve.Evaluate(volume_coef + (EngineRPM / MaxEngineRPM));
         if (mid_on_obj)
-            mid_on_obj.audio.volume = mid_volume_curve.Evaluate(RevMult2 + (EngineRPM / MaxEngineRPM));
+            mid_on_obj.audio.volume = mid_volume_curve.Evaluate(volume_coef + (EngineRPM / MaxEngineRPM));
         if (hi_off_obj)
-            hi_off_obj.audio.volume = hi_volume_curve.Evaluate(RevMult2 + (EngineRPM / MaxEngineRPM));
+            hi_off_obj.audio.volume = hi_volume_curve.Evaluate(volume_coef + (EngineRPM / MaxEngineRPM));
         if (hi_on_obj)
-            hi_on_obj.audio.volume = hi_volume_curve.Evaluate(RevMult2 + (EngineRPM / MaxEngineRPM));
+            hi_on_obj.audio.volume = hi_volume_curve.Evaluate(volume_coef + (EngineRPM / MaxEngineRPM));
         // When a band has both versions, the volume curve is read on the rpm ratio alone. Off-load
         // is scaled by 1 plus throttle and on-load by twice the throttle. For example, a curve
         // value of 0.5 at throttle 0.5 gives off 0.75 and on 0.5; at throttle 0 the on-load layer
