@@ -207,16 +207,16 @@ public class caraudiomgr : UnityEngine.MonoBehaviour
         // value of 0.5 at throttle 0.5 gives off 0.75 and on 0.5; at throttle 0 the on-load layer
         // is silent.
         if (low_off_obj && low_on_obj) {
-            low_off_obj.audio.volume = low_volume_curve.Evaluate((EngineRPM / MaxEngineRPM)) * (1 + Throttle);
-            low_on_obj.audio.volume = low_volume_curve.Evaluate((EngineRPM / MaxEngineRPM)) * 2 * Throttle;
+            low_off_obj.audio.volume = low_volume_curve.Evaluate(EngineRPM / MaxEngineRPM) * (1 + Throttle);
+            low_on_obj.audio.volume = low_volume_curve.Evaluate(EngineRPM / MaxEngineRPM) * 2 * Throttle;
         }
         if (mid_off_obj && mid_on_obj) {
-            mid_off_obj.audio.volume = mid_volume_curve.Evaluate((EngineRPM / MaxEngineRPM)) * (1 + Throttle);
-            mid_on_obj.audio.volume = mid_volume_curve.Evaluate((EngineRPM / MaxEngineRPM)) * 2 * Throttle;
+            mid_off_obj.audio.volume = mid_volume_curve.Evaluate(EngineRPM / MaxEngineRPM) * (1 + Throttle);
+            mid_on_obj.audio.volume = mid_volume_curve.Evaluate(EngineRPM / MaxEngineRPM) * 2 * Throttle;
         }
         if (hi_off_obj && hi_on_obj) {
-            hi_off_obj.audio.volume = hi_volume_curve.Evaluate((EngineRPM / MaxEngineRPM)) * (1 + Throttle);
-            hi_on_obj.audio.volume = hi_volume_curve.Evaluate((EngineRPM / MaxEngineRPM)) * 2 * Throttle;
+            hi_off_obj.audio.volume = hi_volume_curve.Evaluate(EngineRPM / MaxEngineRPM) * (1 + Throttle);
+            hi_on_obj.audio.volume = hi_volume_curve.Evaluate(EngineRPM / MaxEngineRPM) * 2 * Throttle;
         }
     }
 
